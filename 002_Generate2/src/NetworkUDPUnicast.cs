@@ -1,0 +1,461 @@
+using System;
+using System.Collections.Generic;
+using System.IO.Ports;
+using System.Net;
+
+using System.Net.Sockets;
+using System.Threading;
+using Multimedia;
+using Ixmebex.Communication;
+using Ixmebex.Helpers;
+
+namespace Generate2
+{
+    /// <summary>
+    /// Sends direct UDP to one endpoint, either at once or queued until a scheduled instrument time
+    /// that a 1 ms periodic timer checks.
+    /// </summary>
+    class NetworkUDPUnicast : ICommunicationDevice
+    {
+        private UdpClient m_udpClient;
+        // New scheduling xmitter
+        private Multimedia.Timer m_TXScheduler = new Multimedia.Timer();
+        private object m_Lock = new object();
+        private List<ScheduledData> m_SheduledData = new List<ScheduledData>();
+        private List<ScheduledData> RemoveList = new List<ScheduledData>();
+        private AutoResetEvent m_ScheduledCommsEvent = new AutoResetEvent(false);
+
+
+
+        /// <summary>
+        /// Any SocketException from Connect is ignored, so the object still builds without a
+        /// connected default endpoint.
+        /// </summary>
+        public NetworkUDPUnicast(IPAddress destIpAddress, int port)
+        {
+            // Connect sets a default destination, which lets Client.Send below be called without
+            // naming an endpoint.
+            m_udpClient = new UdpClient();
+            m_udpClient.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
+            try
+            {
+                m_udpClient.Connect(new IPEndPoint(destIpAddress, port));
+            }
+            catch (SocketException)
+            {
+            }
+
+            // A 1 ms period with 1 ms resolution lets a queued message go out close to its due
+            // time.
+            m_TXScheduler.Mode = Multimedia.TimerMode.Periodic;
+            m_TXScheduler.Resolution = 1;
+            m_TXScheduler.Period = 1;
+            m_TXScheduler.Tick += m_TXScheduler_Elapsed;
+
+
+        }
+        #region ICommunicationDevice Members
+
+        public bool Close()
+        {
+            Disconnect();
+
+            return true;
+
+        }
+
+        /// <summary>
+        /// A SocketException from Disconnect(false) is ignored so that the socket is always
+        /// disposed and the field cleared.
+        /// </summary>
+        public void Disconnect()
+        {
+            if (m_udpClient != null)
+            {
+                try
+                {
+                    m_udpClient.Client.Disconnect(false);
+                }
+                catch (SocketException)
+                {
+                }
+                m_udpClient.Client.Dispose();
+                m_udpClient = null;
+
+            }
+        }
+        /// <summary>
+        /// Queues the data only when a time is given and its Originator is 1; otherwise sends at
+        /// once. Returns true whenever the client is open, even if the direct send fails.
+        /// </summary>
+        public bool Transmit(byte[] DataToWrite, InstrumentTime TransmissionTime)
+        {
+            bool bTransmit = false;
+
+            if (m_udpClient != null)
+            {
+                // Serialises callers on the client, so one caller waiting on the event holds back
+                // every other caller.
+                lock (m_udpClient)
+                {
+                    // Message is to be scheduled, remote device requires a scheduled response.
+                    if (TransmissionTime != InstrumentTime.MinValue && TransmissionTime.Originator == 1L)
+                    {
+                        // If already messages shceduled then wait
+                        if (m_SheduledData.Count > 0)
+                        {
+                            // Waits for a scheduler tick, at most 10 seconds; on timeout the
+                            // message is queued anyway.
+                            m_ScheduledCommsEvent.WaitOne(10000);
+                        }
+                        // Start timer scheduler.
+                        if (!m_TXScheduler.IsRunning) m_TXScheduler.Start();
+
+                        // Add it to list.
+                        lock (m_Lock)
+                        {
+                            // The cast expects a PCInstrumentTime and throws if the time is any
+                            // other kind.
+                            m_SheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
+                        }
+
+                    }
+                    else
+                    {
+                        // Send data now.
+                        Transmit(DataToWrite);
+                    }
+                    bTransmit = true;
+                }
+            }
+            return bTransmit;
+        }
+        public bool SetPortVoltage(Voltages eVoltage)
+        {
+            throw new NotImplementedException();
+        }
+        /// <summary>
+        /// Send the specified bytes using the comms instance.  It is up to the programmer to ensure that the instance has
+        /// been opened prior to use.
+        /// </summary>
+        /// <param name="Bytes">Bytes to send</param>
+        /// <returns>Returns false if sending to specified instance results in SocketException</returns>
+        public bool Transmit(byte[] Bytes)
+        {
+            // Count is read without m_Lock, so the wait follows whatever count is seen at the
+            // moment.
+            if (m_SheduledData.Count > 0)
+            {
+                m_ScheduledCommsEvent.WaitOne(10000);
+            }
+
+            bool bSent = false;
+
+            try
+            {
+                // This depends on the Connect in the constructor; if that Connect failed, the send
+                // throws a SocketException and false is returned.
+                m_udpClient.Client.Send(Bytes);
+                bSent = true;
+
+            }
+            catch (SocketException)
+            {
+
+            }
+            return bSent;
+
+        }
+
+        #region ICommunicationDevice Members
+
+        #region ICommunicationDevice Members
+        #region ICommunicationDevice Members
+
+
+        public ITimeSync TimeSync
+        {
+            get;
+        }
+
+        #endregion
+
+        #endregion
+        #region ICommunicationDevice Members
+
+        public int ReferenceCount
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+        #endregion
+
+        #region ICommunicationDevice Members
+
+
+        public int BaudRate
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+
+        public int Databits
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+
+        public Parity Parity
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+
+        public StopBits Stopbits
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+
+        public Handshake FlowControl
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+
+        public DataParityStop DataParityStop
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+
+        public System.Net.IPAddress IpAddress
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+
+        public System.Int64 MacAddress
+        {
+            get
+            {
+                throw new NotImplementedException();
+            }
+            set
+            {
+                throw new NotImplementedException();
+            }
+        }
+
+
+        public bool CanSchedule()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public void Flush()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public string GetName()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public string GetPortType()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public void Reconnect()
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public bool SendBreak(int nBreakLengthMs)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public void SetBreakState(bool bOn)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public void SetHandshaking(Handshake eHandShake)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public void SetPortFunction(PortFunction ePortFunction)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public bool SetPortVoltage(Voltages eVoltage, bool bOverridePermanentPower = false)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public bool SetTriggerLength(int nLengthMicroseconds)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public bool SetTriggerPortAssociation(string sName)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public bool SetTriggerType(bool bPositive)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public void SubscribeForIsConnected(Connected ConnectedHandler)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public bool SubscribeForReception(ReceiveData RXDataHandler)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public bool Transmit(byte[] bData, InstrumentTime TransmitTime, int nMessageID, InstrumentTime ValidityTime)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public void UnSubscribeForIsConnected(Connected ConnectedHandler)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public bool UnSubscribeForReception(ReceiveData RXDataHandler)
+        {
+            throw new System.NotImplementedException();
+        }
+
+        public System.Int64 TimestampOriginatorUID
+        {
+            get { throw new System.NotImplementedException(); }
+        }
+
+        public void SyncToTimeMessageNow()
+        {
+            throw new System.NotImplementedException();
+        }
+        #endregion
+
+        #endregion
+        #endregion
+
+
+
+        /// <summary>
+        /// Timer callback. Runs every queued message that is due or nearly due, removes it, and
+        /// signals any waiting caller.
+        /// </summary>
+        private void m_TXScheduler_Elapsed(object sender, EventArgs e)
+        {
+            try
+            {
+
+                lock (m_Lock)
+                {
+                    // Send any messages needed. 
+                    PCInstrumentTime pcNow = PCInstrumentTime.Now;
+
+                    foreach (ScheduledData data in m_SheduledData)
+                    {
+                        // Sends up to 100 ticks early, which is 10 µs and well under the 1 ms
+                        // timer period.
+                        if (pcNow >= data.TransmissionTime - TimeSpan.FromTicks(100))
+                        {
+                            data.Execute();
+                            // Removal is deferred because changing the list inside its own foreach
+                            // throws.
+                            RemoveList.Add(data);
+                        }
+                    }
+
+                    // Remove any message which has been sent.
+                    foreach (ScheduledData data in RemoveList)
+                    {
+                        m_SheduledData.Remove(data);
+                    }
+                    RemoveList.Clear();
+
+                    // This is set on every tick, so a waiting caller wakes within about 1 ms even
+                    // when nothing was due.
+                    m_ScheduledCommsEvent.Set();
+                }
+            }
+            catch (Exception exc)
+            {
+                // Logging the error keeps the timer callback running; RemoveList is not cleared on
+                // this path.
+                WindowsEvent.Log(exc.ToString());
+            }
+
+        }
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+
+
+namespace Ixmebex.UID
+{
+	/// <summary>
+	/// API Extra v5 uid for observation data objects. Within its API Extra v5 UIDs are strictly partitioned from other data object UIDs
+	/// </summary>
+	[Serializable]
+	public class PitchRollObsUID : ObservationUID
+	{
+
+		/// <summary>
+		/// Initializes a new instance of the PitchRollObsUID class
+		/// </summary>
+		public PitchRollObsUID()
+		{
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the PitchRollObsUID class using a long value
+		/// </summary>
+		public PitchRollObsUID(long nValue) : base(nValue)
+		{
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the PitchRollObsUID class using a UIDType value
+		/// </summary>
+		public PitchRollObsUID(UIDType tUID) : base(tUID)
+		{
+		}
+
+
+		/// <summary>
+		/// Returns the category name of this UID class
+		/// </summary>
+		public static string CategoryName
+		{
+			get
+			{
+				// CategoryName is the grouping key. It is not the same key as PitchRollHeadingObs.
+				return "PitchRollObs";
+			}
+		}
+
+		/// <summary>
+		/// Returns the name of this UID class
+		/// </summary>
+		public static string Name
+		{
+			get
+			{
+				// Name passes CategoryName through.
+				return CategoryName;
+			}
+		}
+
+		/// <summary>
+		/// Gets a string representation of the current UID
+		/// </summary>
+		public override string ToString()
+		{
+			// The output is the prefix and the Base64 text of the value.
+			return string.Format("PitchRollObsUID: {0}", ValueAsBase64String());
+		}
+
+		/// <summary>
+		/// This method is required as .NET will hash the object type with the UID value otherwise
+		/// </summary>
+		/// <returns>A .NET hash code</returns>
+		public override int GetStaticHashCode()
+		{
+			// The hash uses only the type name, so all instances collide.
+			return GetType().ToString().GetHashCode();
+		}
+
+		/// <summary>
+		/// List all the UID types which derive from the UID type tree represented by the fully-qualified type 'this'.
+		/// </summary>
+		/// <returns>A list of the types derived from PitchRollObsUID</returns>
+		public static List<Type> GetDerivedTypes()
+		{
+			// This derives directly from ObservationUID, so PitchRollHeadingObsUID is not listed
+			// here.
+			List<Type> types = new List<Type>() { typeof(PitchRollObsUID) };
+			// A new list is returned on each call.
+			return types;
+		}
+	}
+
+}

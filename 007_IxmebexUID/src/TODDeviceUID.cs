@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ixmebex.UID
+{
+	/// <summary>
+	/// Represents a device UID which is backwards compatible with ApiExtra 6 UIDs for the TOD device category
+	/// </summary>
+	[Serializable]
+	public class TODDeviceUID : DeviceUID
+	{
+
+		/// <summary>
+		/// Initializes a new instance of the TODDeviceUID class
+		/// </summary>
+		public TODDeviceUID()
+		{
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the TODDeviceUID class using a long value
+		/// </summary>
+		public TODDeviceUID(long nValue) : base(nValue)
+		{
+		}
+
+		/// <summary>
+		/// Initializes a new instance of the TODDeviceUID class using a UIDType value
+		/// </summary>
+		public TODDeviceUID(UIDType tUID) : base(tUID)
+		{
+		}
+
+
+		/// <summary>
+		/// Returns the name of this device category, backwards compatible with ApiExtra 6 UIDs.
+		/// </summary>
+		public static string Name
+		{
+			// Name is static and is read through the type.
+			get
+			{
+				// The category string here is the same as the class name prefix.
+				return "TOD";
+			}
+		}
+
+		/// <summary>
+		/// Gets a string representation of the current UID
+		/// </summary>		
+		public override string ToString()
+		{
+			// The output is the prefix and the Base64 text of the value.
+			return string.Format("TODDeviceUID: {0}", ValueAsBase64String());
+		}
+
+		/// <summary>
+		/// This method is required as .NET will hash the object type with the UID value otherwise
+		/// </summary>
+		/// <returns>A .NET hash code</returns>
+		public override int GetStaticHashCode()
+		{
+			// The hash comes from the type name alone, so all TODDeviceUID instances share it.
+			return GetType().ToString().GetHashCode();
+		}
+		/// <summary>
+		/// List all the UID types which derive from the UID type tree represented by the fully-qualified type 'this'.
+		/// </summary>
+		/// <returns>A list of the types derived from TODUID</returns>
+		public static List<Type> GetDerivedTypes()
+		{
+			// This list holds only this type, and a new list is returned on each call.
+			return new List<Type>() { typeof(TODDeviceUID) };
+		}
+	}
+
+}
