@@ -9,11 +9,8 @@ namespace Ixmebex.ApplicationSettings
 {
   #region SETTINGCLASSES
   /// <summary>
-  /// The XmlSerializer looks for a pre-generated serialization assembly with this name and only
-  /// generates one at runtime if it is missing. Renaming that assembly means runtime generation on
-  /// every first use.
+  /// The application settings, written to and read from the settings file by an XmlSerializer.
   /// </summary>
-  [XmlSerializerAssembly("ApplicationSettings.XmlSerializers")]
   public class ApplicationSerializer
   {
     /// <summary>
@@ -597,6 +594,9 @@ namespace Ixmebex.ApplicationSettings
                   }
                 }
                 settingsDataList[j].Properties[i].Version = propertySettingToReset.Version;
+                // Save's copy takes the version from the history, so the history must follow.
+                pSs.PreviousVersionValues.Clear();
+                pSs.PreviousVersionValues.AddRange(propertySettingToReset.PreviousVersionValues);
                 bRetVal = true;
                 // Only the first matching property in each group is handled. The outer loop
                 // carries on, so a property with the same name in another group is handled too.

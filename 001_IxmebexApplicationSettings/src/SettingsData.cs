@@ -184,7 +184,7 @@ namespace Ixmebex.ApplicationSettings
         /// </summary>
         public string Description
         {
-            get { return string.Empty; }
+            get { return m_Description; }
             set { m_Description = value; }
         }
         /// <summary>

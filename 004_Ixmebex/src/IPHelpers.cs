@@ -63,6 +63,9 @@ namespace Ixmebex
             foreach (UnicastIPAddressInformation uni in uniCasts)
             {
                sb.AppendFormat("  Unicast Address ......................... : {0}\r\n", uni.Address);
+               // Mono does not implement the origins, DAD state and lifetimes: the address is then listed alone.
+               try
+               {
                sb.AppendFormat("     Prefix Origin ........................ : {0}\r\n", uni.PrefixOrigin);
                sb.AppendFormat("     Suffix Origin ........................ : {0}\r\n", uni.SuffixOrigin);
                sb.AppendFormat("     Duplicate Address Detection .......... : {0}\r\n", uni.DuplicateAddressDetectionState);
@@ -74,6 +77,10 @@ namespace Ixmebex
                sb.AppendFormat("     Preferred life time .................. : {0}\r\n", dt.ToString(dateTimeFormat, System.Globalization.CultureInfo.CurrentCulture));
                dt = (DateTime.UtcNow + TimeSpan.FromSeconds(uni.DhcpLeaseLifetime)).ToLocalTime();
                sb.AppendFormat("     DHCP Leased Life Time ................ : {0}\r\n", dt.ToString(dateTimeFormat, System.Globalization.CultureInfo.CurrentCulture));
+               }
+               catch (NotImplementedException)
+               {
+               }
             }
          }
          return;

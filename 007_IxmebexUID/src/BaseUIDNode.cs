@@ -370,10 +370,10 @@ namespace Ixmebex.UID
                         {
                             // Below the root level the parent is not searched for in the tree. It
                             // is the value stored in ChildParentNodeDictionary under this orphan's
-                            // own UID, which AddNode set to whatever node with the parent UID was
-                            // already known. An orphan added before its parent has null stored and
-                            // is never placed here. When nothing matches, FirstOrDefault returns a
-                            // default pair whose Value is null.
+                            // own UID, which AddNode sets to the node with the parent UID once that
+                            // node is known. Until then null is stored and the orphan waits. When
+                            // nothing matches, FirstOrDefault returns a default pair whose Value is
+                            // null.
                             if (Root != null)
                             {
                                 // 1. find the parent 
@@ -415,9 +415,8 @@ namespace Ixmebex.UID
         public virtual BaseUIDTree DeepCopy()
         {
             // The copy starts with empty Orphans and with BuildTreeAsNodesAreAdded back at true.
-            // Its ChildParentNodeDictionary is the same object as this tree's, not a copy, and it
-            // holds this tree's nodes. Clear or AddNode on the copy therefore also changes this
-            // tree's map.
+            // Its ChildParentNodeDictionary is its own, mapping each copied node to its copied
+            // parent.
             BaseUIDTree newTree = new BaseUIDTree();
 
             using (TreeLock.EnterWrite(33000))
@@ -431,10 +430,24 @@ namespace Ixmebex.UID
             }
 
             // SONAR-1174 start
-            newTree.ChildParentNodeDictionary = ChildParentNodeDictionary;
+            if (newTree.Root != null)
+            { ForEachInSubTree(newTree.Root, null, (n, p) => newTree.ChildParentNodeDictionary[n] = p); }
             // SONAR-1174 end
 
             return newTree;
+        }
+
+        //---------------------------------------------------------------------
+        /// <summary>
+        /// Calls action with node and parent, then with each node below node and its parent
+        /// </summary>
+        private static void ForEachInSubTree(BaseUIDNode node, BaseUIDNode parent, Action<BaseUIDNode, BaseUIDNode> action)
+        {
+            action(node, parent);
+            foreach (BaseUIDNode child in node.ChildUIDNodesInternal)
+            {
+                ForEachInSubTree(child, node, action);
+            }
         }
 
         //---------------------------------------------------------------------
@@ -560,6 +573,10 @@ namespace Ixmebex.UID
                 newNode.ParentTreeNodeUID = parentTreeNodeUID;
                 newNode.Name = name;
 
+                // Orphans added earlier that name this node as their parent are pointed at it.
+                foreach (BaseUIDNode orphan in m_Orphans.Where(x => x.ParentTreeNodeUID == treeNodeUID))
+                { ChildParentNodeDictionary[orphan] = newNode; }
+
                 // Every new node starts as an orphan; only BuildTree moves it into the tree.
                 m_Orphans.Add(newNode);
 
@@ -567,8 +584,8 @@ namespace Ixmebex.UID
                 // Get the childnode(s)
                 BaseUIDNode parentNode = null;
                 // Only nodes already in the map can be found as the parent, and the root is in it
-                // only if it was added through this method. If the parent is added later, this
-                // entry keeps null and this method never updates it.
+                // only if it was added through this method. If the parent is added later, its own
+                // AddNode updates this entry.
                 foreach (BaseUIDNode childNode in ChildParentNodeDictionary.Keys)
                 {
                     if (childNode.TreeNodeUID == parentTreeNodeUID)
@@ -690,8 +707,8 @@ namespace Ixmebex.UID
             using (TreeLock.EnterWrite(33000))
             {
                 // Taking the node out of its parent's list removes its whole sub-tree with it.
-                // ChildParentNodeDictionary keeps the entry, so while a root exists UIDExists
-                // still reports this UID and AddNode refuses to add it again.
+                // The sub-tree also leaves ChildParentNodeDictionary, so its UIDs can be added
+                // again.
                 BaseUIDNode nodeToRemove = FindNodeByTreeUID(treeNodeUID);
                 if (nodeToRemove != null)
                 {
@@ -718,6 +735,9 @@ namespace Ixmebex.UID
                         }
                     }
                 }
+
+                if (r_bSuccess)
+                { ForEachInSubTree(nodeToRemove, null, (n, p) => ChildParentNodeDictionary.Remove(n)); }
 
                 if (!r_bSuccess)
                 {

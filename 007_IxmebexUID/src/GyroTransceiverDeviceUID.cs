@@ -20,7 +20,7 @@ namespace Ixmebex.UID
 		/// <summary>
 		/// Initializes a new instance of the GyroTransceiverDeviceUID class using a long value
 		/// </summary>
-		public GyroTransceiverDeviceUID(long nValue)
+		public GyroTransceiverDeviceUID(long nValue) : base(nValue)
 		{
 		}
 

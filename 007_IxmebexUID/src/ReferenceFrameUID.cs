@@ -5,6 +5,70 @@ using System.Linq;
 namespace Ixmebex.UID
 {
     /// <summary>
+    /// The UID of a reference frame: vehicle and surface vessel frames derive from it
+    /// </summary>
+    [Serializable]
+    public class ReferenceFrameUID : BaseUID
+    {
+        /// <summary>
+        /// Initializes a new instance of the ReferenceFrameUID class
+        /// </summary>
+        public ReferenceFrameUID()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the ReferenceFrameUID class using a long value
+        /// </summary>
+        public ReferenceFrameUID(long nValue) : base(nValue)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the ReferenceFrameUID class using a UIDType value
+        /// </summary>
+        public ReferenceFrameUID(UIDType tUID) : base(tUID)
+        {
+        }
+
+        /// <summary>
+        /// Returns the category name of this UID class
+        /// </summary>
+        public static string CategoryName
+        {
+            get { return "ReferenceFrame"; }
+        }
+
+        /// <summary>
+        /// Returns the name of this UID class
+        /// </summary>
+        public static string Name
+        {
+            get { return CategoryName; }
+        }
+
+        /// <summary>
+        /// Gets a string representation of the current UID
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format("ReferenceFrameUID: {0}", ValueAsBase64String());
+        }
+
+        /// <summary>
+        /// List all the UID types which derive from the UID type tree represented by the fully-qualified type 'this'.
+        /// </summary>
+        /// <returns>A list of the types derived from ReferenceFrameUID</returns>
+        public static List<Type> GetDerivedTypes()
+        {
+            List<Type> types = new List<Type>() { typeof(ReferenceFrameUID) };
+            types.AddRange(VehicleReferenceFrameUID.GetDerivedTypes());
+            types.AddRange(SurfaceVesselReferenceFrameUID.GetDerivedTypes());
+            return types;
+        }
+    }
+
+    /// <summary>
     /// Structure frames are a VehicleReferenceFrameUID subclass, so any test for the vehicle base
     /// type also accepts them. All three constructors pass straight to the base, which holds the
     /// value. This class adds only its label, its string form and a hash shared by the whole type.

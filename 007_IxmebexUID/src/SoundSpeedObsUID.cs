@@ -1,0 +1,66 @@
+using System;
+using System.Collections.Generic;
+
+namespace Ixmebex.UID
+{
+    /// <summary>
+    /// The UID of a SoundSpeed observation
+    /// </summary>
+    [Serializable]
+    public class SoundSpeedObsUID : ObservationUID
+    {
+        /// <summary>
+        /// Initializes a new instance of the SoundSpeedObsUID class
+        /// </summary>
+        public SoundSpeedObsUID()
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the SoundSpeedObsUID class using a long value
+        /// </summary>
+        public SoundSpeedObsUID(long nValue) : base(nValue)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the SoundSpeedObsUID class using a UIDType value
+        /// </summary>
+        public SoundSpeedObsUID(UIDType tUID) : base(tUID)
+        {
+        }
+
+        /// <summary>
+        /// Returns the category name of this UID class
+        /// </summary>
+        public static string CategoryName
+        {
+            get { return "SoundSpeedObs"; }
+        }
+
+        /// <summary>
+        /// Returns the name of this UID class
+        /// </summary>
+        public static string Name
+        {
+            get { return CategoryName; }
+        }
+
+        /// <summary>
+        /// Gets a string representation of the current UID
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format("SoundSpeedObsUID: {0}", ValueAsBase64String());
+        }
+
+        /// <summary>
+        /// List all the UID types which derive from the UID type tree represented by the fully-qualified type 'this'.
+        /// </summary>
+        /// <returns>A list of the types derived from SoundSpeedObsUID</returns>
+        public static List<Type> GetDerivedTypes()
+        {
+            return new List<Type>() { typeof(SoundSpeedObsUID) };
+        }
+    }
+}
