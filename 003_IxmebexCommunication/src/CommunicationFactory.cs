@@ -1,4 +1,3 @@
-using Ixmebex.Generic.DataTypes.Primitives;
 using Ixmebex.Helpers;
 using Ixmebex.Time;
 using Ixmebex.UID;

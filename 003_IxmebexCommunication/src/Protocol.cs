@@ -84,7 +84,7 @@ namespace Ixmebex.Communication
                     sProtocol = "$GPGGA";
                     break;
                 case "GPGLL":
-                    sProtocol = "$GPGGL";
+                    sProtocol = "$GPGLL";
                     break;
                 case "SSB":
                     sProtocol = "$PSIMSSB";

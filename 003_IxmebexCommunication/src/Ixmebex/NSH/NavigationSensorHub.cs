@@ -11,7 +11,6 @@ using System.Linq;
 using System.Text;
 using Ixmebex.Communication;
 using Ixmebex.Helpers;
-using Ixmebex.Generic.DataTypes.Primitives;
 using Ixmebex.UID;
 using Ixmebex.Time;
 using Ixmebex.ApplicationSettings;
@@ -142,7 +141,7 @@ namespace Ixmebex.NSH
         /// Accepts any of the four common line endings, so the same pattern matches whichever line
         /// ending the hub uses.
         /// </summary>
-        private string m_sSyncRegex = @"sync is (?<SyncType>\S+)(?>\n\r|\r\n|\n|\r)sync offset is (?<SyncOffset>\d+)ms(?>\n\r|\r\n|\n|\r)PTP (?<PtpMode>(?>Not Synced|Synced|Master \(UTC\)|Master))(?>\n\r|\r\n|\n|\r)";
+        private string m_sSyncRegex = @"sync is (?<SyncType>\S+)(?>\n\r|\r\n|\n|\r)sync offset is (?<SyncOffset>-?\d+)ms(?>\n\r|\r\n|\n|\r)PTP (?<PtpMode>(?>Not Synced|Synced|Master \(UTC\)|Master))(?>\n\r|\r\n|\n|\r)";
         private string m_sSerialPortsRegex =
             @"serial\sport\s(.*/)?(?<Port>\d+[AB])\s+(?<Type>[^\s][serial|transceiver|utc|simutc]*)\s*(?<Baudrate>\d+),(?<Databits>\d+),(?<Parity>\w+),(?<Stopbits>\d+)\s*(?<UTCPosition>[a|A|b|B]?)\s*(?<TriggerSlot>.*)\s*tcp\sserver\sdata\s*(?<DataPort>\d*)\s*control\s*(?<Control>\d*).*";
         private string m_sTriggerPortsRegex =
@@ -946,7 +945,7 @@ namespace Ixmebex.NSH
                     if (CompareFirmwareVersion(m_NCUfirmware, m_sESHFirmwareVersionRequired) == ComparisonResult.LessThan)
                     {
                         PublishAlarm(DeviceAlarms.NSHFirmwareVersion, DeviceAlarmState.Raise,
-                            m_sESHFirmwareVersionRequired, "ESH", m_sESHFirmwareVersionRequired);
+                            m_NCUfirmware, "ESH", m_sESHFirmwareVersionRequired);
                     }
                     else
                     {
@@ -957,7 +956,7 @@ namespace Ixmebex.NSH
                 if (CompareFirmwareVersion(m_NCUfirmware, m_sNSHFirmwareVersionRequired) == ComparisonResult.LessThan)
                 {
                     PublishAlarm(DeviceAlarms.NSHFirmwareVersion, DeviceAlarmState.Raise,
-                        m_sNSHFirmwareVersionRequired, "NSH", m_sNSHFirmwareVersionRequired);
+                        m_NCUfirmware, "NSH", m_sNSHFirmwareVersionRequired);
                 }
                 else
                 {
@@ -1396,8 +1395,7 @@ namespace Ixmebex.NSH
 
                     XModemTransmitData xmtd = new XModemTransmitData(firmware, PacketSentEvent);
 
-                    System.Threading.ThreadPool.QueueUserWorkItem(new
-                        System.Threading.WaitCallback(XModemTransmitThread), xmtd);
+                    bResult = XModemTransmitThread(xmtd);
                 }
             }
             catch (Exception e)
@@ -1427,8 +1425,7 @@ namespace Ixmebex.NSH
 
                     XModemTransmitData xmtd = new XModemTransmitData(fpga_image, new EventHandler<XModemStatusEventArgs>(FPGAXModemPacketReceivedEvent));
 
-                    System.Threading.ThreadPool.QueueUserWorkItem(new
-                        System.Threading.WaitCallback(FPGAXModemTransmitThread), xmtd);
+                    bResult = FPGAXModemTransmitThread(xmtd);
                 }
             }
             catch (Exception e)
@@ -1446,7 +1443,7 @@ namespace Ixmebex.NSH
             m_FPGAStatusEventHander(this, ev);
         }
 
-        private void FPGAXModemTransmitThread(Object o)
+        private bool FPGAXModemTransmitThread(Object o)
         {
             XModemTransmitData xmtd = o as XModemTransmitData;
             try
@@ -1460,6 +1457,7 @@ namespace Ixmebex.NSH
                 if (m_XModem.XmodemTransmit(xmtd.Bytes, xmtd.Bytes.Length, 20) > 0)
                 {
                     m_bFPGAMode = FPGAUpdateStatus.CRC;
+                    return true;
                 }
             }
             catch (Exception)
@@ -1477,9 +1475,10 @@ namespace Ixmebex.NSH
                 m_bXModemMode = false;
                 Transmit("\r");
             }
+            return false;
         }
 
-        private void XModemTransmitThread(Object o)
+        private bool XModemTransmitThread(Object o)
         {
             XModemTransmitData xmtd = o as XModemTransmitData;
             try
@@ -1488,7 +1487,7 @@ namespace Ixmebex.NSH
                 {
                     m_XModem.PacketSent += xmtd.EvHandler;
                 }
-                m_XModem.XmodemTransmit(xmtd.Bytes, xmtd.Bytes.Length, 20);
+                return m_XModem.XmodemTransmit(xmtd.Bytes, xmtd.Bytes.Length, 20) > 0;
             }
             catch (Exception)
             {
@@ -1503,6 +1502,7 @@ namespace Ixmebex.NSH
                 m_bXModemMode = false;
                 Transmit("\r");
             }
+            return false;
         }
 
 
