@@ -66,7 +66,8 @@ namespace Ixmebex.Communication
         private int Upload(byte[] bytes, int nLength, int nRetries)
         {
             int nStart = -1;
-            for (int i = 0; i < nRetries && nStart != CRC && nStart != NAK; i++)
+            DateTime giveUp = DateTime.UtcNow.AddMilliseconds(nRetries * StartTimeoutMs);
+            while (DateTime.UtcNow < giveUp && nStart != CRC && nStart != NAK)
             {
                 nStart = Read(StartTimeoutMs);
                 if (nStart == CAN && Read(StartTimeoutMs) == CAN)
