@@ -169,6 +169,7 @@ namespace Generate2
 
         public void NewTimeOffsetHandler(long timeOriginatorUID, InstrumentTime instrumentTime, CommonTime commonTime, InstrumentTime timeOfArrival, bool bFromNSH, PCInstrumentTime? pcTimeOfArrival = null)
         {
+            NewTimeOffsetHandler(timeOriginatorUID, instrumentTime, commonTime);
         }
     
         public void NewTimeOffsetHandler(long timeOriginatorUID, InstrumentTime instrumentTime, CommonTime commonTime)

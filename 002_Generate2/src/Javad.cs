@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 using System.IO.Ports;
 using Ixmebex.Helpers;
 using Ixmebex.Communication;
-using UID;
 
 
 namespace Generate2

@@ -1,6 +1,5 @@
 namespace Generate2
 {
-    using Helpers;
     using System;
     using System.Collections.Generic;
     using System.IO.Ports;

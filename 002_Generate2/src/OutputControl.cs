@@ -218,7 +218,7 @@ namespace Generate2
             // Subscribe to the connected event, 
             m_nsh.SubscribeTo_NavControllerConnected(NavControllerConnectedHandler, 0);
 
-            var ip = IPAddress.Parse("192.168.179.1");
+            var ip = IPAddress.Parse(Properties.Settings.Default.NSHAddress);
             m_nsh.Connect(ip, 4000);
         }
 

@@ -133,6 +133,7 @@ namespace Generate2
                     success = false;
 
                 m_connectionSettings = new SerialSettings(portname, false, nBaudRate, ePortSettings, false);
+                m_portSettings = ePortSettings;
 
             }
             else
@@ -172,6 +173,7 @@ namespace Generate2
             {
                 case "Serial":
                     m_connectionSettings = new SerialSettings(element);
+                    m_portSettings = serialSettings.Settings;
                     break;
 
                 // A PortType of "None" leaves the telegram without a connection. The timer is then
@@ -246,7 +248,7 @@ namespace Generate2
 
                 m_lastNSHTime = latestNSH;
 
-                PCInstrumentTime now = GenerateTimeProvider.Now;
+                PCInstrumentTime now = PCInstrumentTime.Now;
                 // The period is in 100 ns ticks, so 10e6 ticks make one second. At 5 Hz the period
                 // is 2,000,000 ticks.
                 long period = (long)(10e6 / m_dTelegramRate);
@@ -583,7 +585,7 @@ namespace Generate2
                 // Serial devices are shared through the factory, so they are released there rather
                 // than closed. Because the reference is cleared first, the Close call below only
                 // runs for network devices.
-                if (m_commDevice?.GetType().Name == "StandardSerial")
+                if (m_commDevice is StandardSerial)
                 {
                     Communications.ReleaseDevice(m_commDevice.GetName());
                     m_commDevice = null;
