@@ -12,19 +12,16 @@ namespace Generate2
     /// that control characters can be typed; whether an NMEA checksum is appended; whether it is
     /// dynamic, and the delimiter of its dynamic fields.
     /// </summary>
-    public class CustomString : Form
+    public class CustomString : OKDialog
     {
         // Latin-1 maps each byte to the char of the same number and back.
         private static readonly Encoding m_Latin1 = Encoding.GetEncoding(28591);
 
         private TelegramSettings m_telegramSettings;
-        private Label lblString;
         private TextBox txtbxString;
         private CheckBox chkNMEA;
         private CheckBox chkDynamic;
-        private Label lblDelimiter;
         private TextBox txtbxDelimiter;
-        private Button btnOK;
 
         /// <summary>
         /// Shows the row's settings; OK stores the edited values in them.
@@ -50,7 +47,11 @@ namespace Generate2
             }
         }
 
-        private void btnOK_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Stores the unescaped bytes and options and closes, or says an escape is invalid and
+        /// stays open.
+        /// </summary>
+        protected override void OnOK()
         {
             byte[] bytes;
             try
@@ -71,35 +72,31 @@ namespace Generate2
 
         private void InitializeComponent()
         {
-            this.lblString = new Label();
+            Label lblString = new Label();
             this.txtbxString = new TextBox();
             this.chkNMEA = new CheckBox();
             this.chkDynamic = new CheckBox();
-            this.lblDelimiter = new Label();
+            Label lblDelimiter = new Label();
             this.txtbxDelimiter = new TextBox();
-            this.btnOK = new Button();
-            this.SuspendLayout();
             // 
             // lblString
             // 
-            this.lblString.AutoSize = true;
-            this.lblString.Location = new Point(12, 15);
-            this.lblString.Name = "lblString";
-            this.lblString.Text = "String";
+            lblString.AutoSize = true;
+            lblString.Location = new Point(12, 15);
+            lblString.Name = "lblString";
+            lblString.Text = "String";
             // 
             // txtbxString
             // 
             this.txtbxString.Location = new Point(70, 12);
             this.txtbxString.Name = "txtbxString";
             this.txtbxString.Size = new Size(300, 20);
-            this.txtbxString.TabIndex = 0;
             // 
             // chkNMEA
             // 
             this.chkNMEA.AutoSize = true;
             this.chkNMEA.Location = new Point(70, 40);
             this.chkNMEA.Name = "chkNMEA";
-            this.chkNMEA.TabIndex = 1;
             this.chkNMEA.Text = "Append NMEA checksum";
             // 
             // chkDynamic
@@ -107,51 +104,22 @@ namespace Generate2
             this.chkDynamic.AutoSize = true;
             this.chkDynamic.Location = new Point(70, 64);
             this.chkDynamic.Name = "chkDynamic";
-            this.chkDynamic.TabIndex = 2;
             this.chkDynamic.Text = "Dynamic";
             // 
             // lblDelimiter
             // 
-            this.lblDelimiter.AutoSize = true;
-            this.lblDelimiter.Location = new Point(200, 67);
-            this.lblDelimiter.Name = "lblDelimiter";
-            this.lblDelimiter.Text = "Delimiter";
+            lblDelimiter.AutoSize = true;
+            lblDelimiter.Location = new Point(200, 67);
+            lblDelimiter.Name = "lblDelimiter";
+            lblDelimiter.Text = "Delimiter";
             // 
             // txtbxDelimiter
             // 
             this.txtbxDelimiter.Location = new Point(260, 64);
             this.txtbxDelimiter.Name = "txtbxDelimiter";
             this.txtbxDelimiter.Size = new Size(40, 20);
-            this.txtbxDelimiter.TabIndex = 3;
-            // 
-            // btnOK
-            // 
-            this.btnOK.Location = new Point(295, 94);
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Size = new Size(75, 23);
-            this.btnOK.TabIndex = 4;
-            this.btnOK.Text = "OK";
-            this.btnOK.Click += new EventHandler(this.btnOK_Click);
-            // 
-            // CustomString
-            // 
-            this.AcceptButton = this.btnOK;
-            this.ClientSize = new Size(382, 126);
-            this.Controls.Add(this.lblString);
-            this.Controls.Add(this.txtbxString);
-            this.Controls.Add(this.chkNMEA);
-            this.Controls.Add(this.chkDynamic);
-            this.Controls.Add(this.lblDelimiter);
-            this.Controls.Add(this.txtbxDelimiter);
-            this.Controls.Add(this.btnOK);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.Name = "CustomString";
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "Custom String";
-            this.ResumeLayout(false);
-            this.PerformLayout();
+            InitializeDialog("Custom String", 382, 126, lblString, this.txtbxString, this.chkNMEA, this.chkDynamic, lblDelimiter,
+                this.txtbxDelimiter);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -8,12 +7,11 @@ namespace Generate2
     /// Edits the JAVAD $GPATT parameters: the RMS of pitch, roll and heading and whether each
     /// antenna baseline (AB, AC, AD) is fixed.
     /// </summary>
-    public class JavadSettings : Form
+    public class JavadSettings : OKDialog
     {
         private TelegramSettings m_telegramSettings;
         private TextBox[] m_rmsBoxes;
         private CheckBox[] m_fixedBoxes;
-        private Button btnOK;
 
         /// <summary>
         /// Shows the row's settings; OK stores the edited values in them.
@@ -31,7 +29,11 @@ namespace Generate2
             m_fixedBoxes[2].Checked = parameters.ADFixed;
         }
 
-        private void btnOK_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Stores the RMS values and baselines and closes, or says which RMS is invalid and stays
+        /// open.
+        /// </summary>
+        protected override void OnOK()
         {
             double[] values = new double[3];
             for (int i = 0; i < 3; i++)
@@ -58,8 +60,6 @@ namespace Generate2
             string[] fixedNames = { "AB fixed", "AC fixed", "AD fixed" };
             this.m_rmsBoxes = new TextBox[3];
             this.m_fixedBoxes = new CheckBox[3];
-            this.btnOK = new Button();
-            this.SuspendLayout();
             // 
             // one row per axis and baseline
             // 
@@ -87,29 +87,7 @@ namespace Generate2
                 this.m_fixedBoxes[i].Text = fixedNames[i];
                 this.Controls.Add(this.m_fixedBoxes[i]);
             }
-            // 
-            // btnOK
-            // 
-            this.btnOK.Location = new Point(205, 92);
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Size = new Size(75, 23);
-            this.btnOK.TabIndex = 6;
-            this.btnOK.Text = "OK";
-            this.btnOK.Click += new EventHandler(this.btnOK_Click);
-            // 
-            // JavadSettings
-            // 
-            this.AcceptButton = this.btnOK;
-            this.ClientSize = new Size(292, 124);
-            this.Controls.Add(this.btnOK);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.Name = "JavadSettings";
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "JAVAD Settings";
-            this.ResumeLayout(false);
-            this.PerformLayout();
+            InitializeDialog("JAVAD Settings", 292, 124);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.IO.Ports;
 using System.Linq;
@@ -10,15 +9,12 @@ namespace Generate2
     /// Turns Lodestar in the loop on or off: the serial port and baud rate on which SON2
     /// attitude arrives to replace the pitch, roll and heading patterns.
     /// </summary>
-    public class LodestarInTheLoop : Form
+    public class LodestarInTheLoop : OKDialog
     {
         private Simulation m_sim;
         private CheckBox chkEnable;
-        private Label lblPort;
         private ComboBox cbPort;
-        private Label lblBaud;
         private ComboBox cbBaud;
-        private Button btnOK;
 
         /// <summary>
         /// Shows the simulation's Lodestar in the loop settings; OK applies the edited ones.
@@ -35,7 +31,11 @@ namespace Generate2
             cbBaud.SelectedItem = m_sim.LSITLBaudRate.ToString();
         }
 
-        private void btnOK_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Applies the port, baud rate and switch and closes, or says the baud rate is invalid
+        /// and stays open.
+        /// </summary>
+        protected override void OnOK()
         {
             int nBaudRate;
             if (!int.TryParse(cbBaud.Text, out nBaudRate))
@@ -53,41 +53,37 @@ namespace Generate2
         private void InitializeComponent()
         {
             this.chkEnable = new CheckBox();
-            this.lblPort = new Label();
+            Label lblPort = new Label();
             this.cbPort = new ComboBox();
-            this.lblBaud = new Label();
+            Label lblBaud = new Label();
             this.cbBaud = new ComboBox();
-            this.btnOK = new Button();
-            this.SuspendLayout();
             // 
             // chkEnable
             // 
             this.chkEnable.AutoSize = true;
             this.chkEnable.Location = new Point(12, 12);
             this.chkEnable.Name = "chkEnable";
-            this.chkEnable.TabIndex = 0;
             this.chkEnable.Text = "Enable Lodestar in the loop";
             // 
             // lblPort
             // 
-            this.lblPort.AutoSize = true;
-            this.lblPort.Location = new Point(12, 43);
-            this.lblPort.Name = "lblPort";
-            this.lblPort.Text = "Port";
+            lblPort.AutoSize = true;
+            lblPort.Location = new Point(12, 43);
+            lblPort.Name = "lblPort";
+            lblPort.Text = "Port";
             // 
             // cbPort
             // 
             this.cbPort.Location = new Point(60, 40);
             this.cbPort.Name = "cbPort";
             this.cbPort.Size = new Size(140, 21);
-            this.cbPort.TabIndex = 1;
             // 
             // lblBaud
             // 
-            this.lblBaud.AutoSize = true;
-            this.lblBaud.Location = new Point(12, 70);
-            this.lblBaud.Name = "lblBaud";
-            this.lblBaud.Text = "Baud";
+            lblBaud.AutoSize = true;
+            lblBaud.Location = new Point(12, 70);
+            lblBaud.Name = "lblBaud";
+            lblBaud.Text = "Baud";
             // 
             // cbBaud
             // 
@@ -95,35 +91,7 @@ namespace Generate2
             this.cbBaud.Location = new Point(60, 67);
             this.cbBaud.Name = "cbBaud";
             this.cbBaud.Size = new Size(140, 21);
-            this.cbBaud.TabIndex = 2;
-            // 
-            // btnOK
-            // 
-            this.btnOK.Location = new Point(125, 98);
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Size = new Size(75, 23);
-            this.btnOK.TabIndex = 3;
-            this.btnOK.Text = "OK";
-            this.btnOK.Click += new EventHandler(this.btnOK_Click);
-            // 
-            // LodestarInTheLoop
-            // 
-            this.AcceptButton = this.btnOK;
-            this.ClientSize = new Size(212, 130);
-            this.Controls.Add(this.chkEnable);
-            this.Controls.Add(this.lblPort);
-            this.Controls.Add(this.cbPort);
-            this.Controls.Add(this.lblBaud);
-            this.Controls.Add(this.cbBaud);
-            this.Controls.Add(this.btnOK);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.Name = "LodestarInTheLoop";
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "Lodestar in the Loop";
-            this.ResumeLayout(false);
-            this.PerformLayout();
+            InitializeDialog("Lodestar in the Loop", 212, 130, this.chkEnable, lblPort, this.cbPort, lblBaud, this.cbBaud);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -7,11 +6,10 @@ namespace Generate2
     /// <summary>
     /// Edits whether $PHOCT reports its UTC time as valid.
     /// </summary>
-    public class TelegramSettingsPHOCT : Form
+    public class TelegramSettingsPHOCT : OKDialog
     {
         private TelegramSettings m_telegramSettings;
         private CheckBox chkValidUTC;
-        private Button btnOK;
 
         /// <summary>
         /// Shows the row's settings; OK stores the edited values in them.
@@ -23,7 +21,10 @@ namespace Generate2
             chkValidUTC.Checked = m_telegramSettings.PHOCTValidUTC;
         }
 
-        private void btnOK_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Stores the flag and closes.
+        /// </summary>
+        protected override void OnOK()
         {
             m_telegramSettings.PHOCTValidUTC = chkValidUTC.Checked;
             Close();
@@ -32,40 +33,14 @@ namespace Generate2
         private void InitializeComponent()
         {
             this.chkValidUTC = new CheckBox();
-            this.btnOK = new Button();
-            this.SuspendLayout();
             // 
             // chkValidUTC
             // 
             this.chkValidUTC.AutoSize = true;
             this.chkValidUTC.Location = new Point(12, 12);
             this.chkValidUTC.Name = "chkValidUTC";
-            this.chkValidUTC.TabIndex = 0;
             this.chkValidUTC.Text = "UTC time valid";
-            // 
-            // btnOK
-            // 
-            this.btnOK.Location = new Point(105, 40);
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Size = new Size(75, 23);
-            this.btnOK.TabIndex = 1;
-            this.btnOK.Text = "OK";
-            this.btnOK.Click += new EventHandler(this.btnOK_Click);
-            // 
-            // TelegramSettingsPHOCT
-            // 
-            this.AcceptButton = this.btnOK;
-            this.ClientSize = new Size(192, 72);
-            this.Controls.Add(this.chkValidUTC);
-            this.Controls.Add(this.btnOK);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.Name = "TelegramSettingsPHOCT";
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "PHOCT Settings";
-            this.ResumeLayout(false);
-            this.PerformLayout();
+            InitializeDialog("PHOCT Settings", 192, 72, this.chkValidUTC);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -7,12 +6,11 @@ namespace Generate2
     /// <summary>
     /// Edits the $PRDID options: heading left out, and the AHRS reported settled.
     /// </summary>
-    public class TelegramSettingsPRDID : Form
+    public class TelegramSettingsPRDID : OKDialog
     {
         private TelegramSettings m_telegramSettings;
         private CheckBox chkNoHeading;
         private CheckBox chkAHRSSettled;
-        private Button btnOK;
 
         /// <summary>
         /// Shows the row's settings; OK stores the edited values in them.
@@ -25,7 +23,10 @@ namespace Generate2
             chkAHRSSettled.Checked = m_telegramSettings.AHRSSettled;
         }
 
-        private void btnOK_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Stores both options and closes.
+        /// </summary>
+        protected override void OnOK()
         {
             m_telegramSettings.PRDIDNoHeading = chkNoHeading.Checked;
             m_telegramSettings.AHRSSettled = chkAHRSSettled.Checked;
@@ -36,15 +37,12 @@ namespace Generate2
         {
             this.chkNoHeading = new CheckBox();
             this.chkAHRSSettled = new CheckBox();
-            this.btnOK = new Button();
-            this.SuspendLayout();
             // 
             // chkNoHeading
             // 
             this.chkNoHeading.AutoSize = true;
             this.chkNoHeading.Location = new Point(12, 12);
             this.chkNoHeading.Name = "chkNoHeading";
-            this.chkNoHeading.TabIndex = 0;
             this.chkNoHeading.Text = "No heading";
             // 
             // chkAHRSSettled
@@ -52,33 +50,8 @@ namespace Generate2
             this.chkAHRSSettled.AutoSize = true;
             this.chkAHRSSettled.Location = new Point(12, 36);
             this.chkAHRSSettled.Name = "chkAHRSSettled";
-            this.chkAHRSSettled.TabIndex = 1;
             this.chkAHRSSettled.Text = "AHRS settled";
-            // 
-            // btnOK
-            // 
-            this.btnOK.Location = new Point(105, 64);
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Size = new Size(75, 23);
-            this.btnOK.TabIndex = 2;
-            this.btnOK.Text = "OK";
-            this.btnOK.Click += new EventHandler(this.btnOK_Click);
-            // 
-            // TelegramSettingsPRDID
-            // 
-            this.AcceptButton = this.btnOK;
-            this.ClientSize = new Size(192, 96);
-            this.Controls.Add(this.chkNoHeading);
-            this.Controls.Add(this.chkAHRSSettled);
-            this.Controls.Add(this.btnOK);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.Name = "TelegramSettingsPRDID";
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "PRDID Settings";
-            this.ResumeLayout(false);
-            this.PerformLayout();
+            InitializeDialog("PRDID Settings", 192, 96, this.chkNoHeading, this.chkAHRSSettled);
         }
     }
 }

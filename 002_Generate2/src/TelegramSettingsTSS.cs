@@ -9,16 +9,12 @@ namespace Generate2
     /// Edits the TSS status flags: unaided, GPS aided, or Custom with the two status characters
     /// given here.
     /// </summary>
-    public class TelegramSettingsTSS : Form
+    public class TelegramSettingsTSS : OKDialog
     {
         private TelegramSettings m_telegramSettings;
-        private Label lblFlags;
         private ComboBox cbFlags;
-        private Label lblStatusChar;
         private TextBox txtbxStatusChar;
-        private Label lblHeadingStatusChar;
         private TextBox txtbxHeadingStatusChar;
-        private Button btnOK;
 
         /// <summary>
         /// Shows the row's settings; OK stores the edited values in them.
@@ -40,7 +36,11 @@ namespace Generate2
             txtbxHeadingStatusChar.Enabled = txtbxStatusChar.Enabled;
         }
 
-        private void btnOK_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Stores the flags and characters and closes, or says a character is missing and stays
+        /// open.
+        /// </summary>
+        protected override void OnOK()
         {
             if (txtbxStatusChar.Text.Length != 1 || txtbxHeadingStatusChar.Text.Length != 1)
             {
@@ -55,21 +55,19 @@ namespace Generate2
 
         private void InitializeComponent()
         {
-            this.lblFlags = new Label();
+            Label lblFlags = new Label();
             this.cbFlags = new ComboBox();
-            this.lblStatusChar = new Label();
+            Label lblStatusChar = new Label();
             this.txtbxStatusChar = new TextBox();
-            this.lblHeadingStatusChar = new Label();
+            Label lblHeadingStatusChar = new Label();
             this.txtbxHeadingStatusChar = new TextBox();
-            this.btnOK = new Button();
-            this.SuspendLayout();
             // 
             // lblFlags
             // 
-            this.lblFlags.AutoSize = true;
-            this.lblFlags.Location = new Point(12, 15);
-            this.lblFlags.Name = "lblFlags";
-            this.lblFlags.Text = "Status";
+            lblFlags.AutoSize = true;
+            lblFlags.Location = new Point(12, 15);
+            lblFlags.Name = "lblFlags";
+            lblFlags.Text = "Status";
             // 
             // cbFlags
             // 
@@ -77,15 +75,14 @@ namespace Generate2
             this.cbFlags.Location = new Point(130, 12);
             this.cbFlags.Name = "cbFlags";
             this.cbFlags.Size = new Size(100, 21);
-            this.cbFlags.TabIndex = 0;
             this.cbFlags.SelectedIndexChanged += new EventHandler(this.cbFlags_SelectedIndexChanged);
             // 
             // lblStatusChar
             // 
-            this.lblStatusChar.AutoSize = true;
-            this.lblStatusChar.Location = new Point(12, 43);
-            this.lblStatusChar.Name = "lblStatusChar";
-            this.lblStatusChar.Text = "Custom status";
+            lblStatusChar.AutoSize = true;
+            lblStatusChar.Location = new Point(12, 43);
+            lblStatusChar.Name = "lblStatusChar";
+            lblStatusChar.Text = "Custom status";
             // 
             // txtbxStatusChar
             // 
@@ -93,14 +90,13 @@ namespace Generate2
             this.txtbxStatusChar.MaxLength = 1;
             this.txtbxStatusChar.Name = "txtbxStatusChar";
             this.txtbxStatusChar.Size = new Size(30, 20);
-            this.txtbxStatusChar.TabIndex = 1;
             // 
             // lblHeadingStatusChar
             // 
-            this.lblHeadingStatusChar.AutoSize = true;
-            this.lblHeadingStatusChar.Location = new Point(12, 69);
-            this.lblHeadingStatusChar.Name = "lblHeadingStatusChar";
-            this.lblHeadingStatusChar.Text = "Custom heading status";
+            lblHeadingStatusChar.AutoSize = true;
+            lblHeadingStatusChar.Location = new Point(12, 69);
+            lblHeadingStatusChar.Name = "lblHeadingStatusChar";
+            lblHeadingStatusChar.Text = "Custom heading status";
             // 
             // txtbxHeadingStatusChar
             // 
@@ -108,36 +104,8 @@ namespace Generate2
             this.txtbxHeadingStatusChar.MaxLength = 1;
             this.txtbxHeadingStatusChar.Name = "txtbxHeadingStatusChar";
             this.txtbxHeadingStatusChar.Size = new Size(30, 20);
-            this.txtbxHeadingStatusChar.TabIndex = 2;
-            // 
-            // btnOK
-            // 
-            this.btnOK.Location = new Point(155, 96);
-            this.btnOK.Name = "btnOK";
-            this.btnOK.Size = new Size(75, 23);
-            this.btnOK.TabIndex = 3;
-            this.btnOK.Text = "OK";
-            this.btnOK.Click += new EventHandler(this.btnOK_Click);
-            // 
-            // TelegramSettingsTSS
-            // 
-            this.AcceptButton = this.btnOK;
-            this.ClientSize = new Size(242, 128);
-            this.Controls.Add(this.lblFlags);
-            this.Controls.Add(this.cbFlags);
-            this.Controls.Add(this.lblStatusChar);
-            this.Controls.Add(this.txtbxStatusChar);
-            this.Controls.Add(this.lblHeadingStatusChar);
-            this.Controls.Add(this.txtbxHeadingStatusChar);
-            this.Controls.Add(this.btnOK);
-            this.FormBorderStyle = FormBorderStyle.FixedDialog;
-            this.MaximizeBox = false;
-            this.MinimizeBox = false;
-            this.Name = "TelegramSettingsTSS";
-            this.StartPosition = FormStartPosition.CenterParent;
-            this.Text = "TSS Settings";
-            this.ResumeLayout(false);
-            this.PerformLayout();
+            InitializeDialog("TSS Settings", 242, 128, lblFlags, this.cbFlags, lblStatusChar, this.txtbxStatusChar,
+                lblHeadingStatusChar, this.txtbxHeadingStatusChar);
         }
     }
 }
