@@ -189,6 +189,8 @@ namespace Generate2.Tests
                 Assert.Equal("Generate2", app.Form.Text);
                 Call(app.Form, "Save", gen);
             }
+            // The next start reads what Save stored.
+            Properties.Settings.Default.Reload();
             using (App app = new App(null))
             {
                 Assert.Equal("Generate2 - " + Path.GetFileName(gen), app.Form.Text);

@@ -3,9 +3,10 @@ namespace Generate2.Properties
     /// <summary>
     /// The program's user settings (designer-style). Their defaults are in app.config's
     /// userSettings section and in the attributes below; Save writes changed values to the
-    /// user's own user.config.
+    /// user's own file (SettingsFileProvider).
     /// </summary>
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.Configuration.SettingsProviderAttribute(typeof(SettingsFileProvider))]
     internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase
     {
         private static Settings m_defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
