@@ -67,7 +67,6 @@ namespace Ixmebex.Communication
                 IPEndPoint from = null;
                 byte[] reply = m_Client.Receive(ref from);
                 PCInstrumentTime received = PCInstrumentTime.Now;
-                Deliver(reply, reply.Length, received);
                 if (reply.Length >= 48)
                 {
                     // Offset = ((server receive - client send) + (server transmit - client receive)) / 2.
@@ -75,6 +74,7 @@ namespace Ixmebex.Communication
                     m_TimeProvider.SetTimeSource(ETimeSource.SNTP);
                     TimeReference.SNTPUpdate(nOffsetTicks, PollSeconds);
                 }
+                Deliver(reply, reply.Length, received);
             }
             catch (Exception e)
             {

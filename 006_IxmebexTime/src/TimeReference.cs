@@ -488,7 +488,8 @@ namespace Ixmebex.Time
 						}
 						else
 						{
-							newOffsets[ pair.Key ] = pair.Value;
+							if (!newOffsets.ContainsKey( pair.Key ))	// This round's own offset stands; the old one fills in only where it gave none
+								newOffsets[ pair.Key ] = pair.Value;
 							data.TimeOfLastAcceptedOffset = nNow;
 						}
 					}

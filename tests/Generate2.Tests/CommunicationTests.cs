@@ -394,6 +394,8 @@ namespace Generate2.Tests
         {
             long nPcOffset = PCInstrumentTime.InitialCommonTimeOffsetTicks;
             long nShift = TimeSpan.FromHours(1).Ticks;
+            // A host update first holds off the reference's own timer rounds, which would race this one.
+            TimeReference.SNTPUpdate(nPcOffset, 600);
             var time = new CommunicationTests.NoTime();
             using (var server = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {

@@ -67,6 +67,26 @@ namespace Generate2.Tests
         }
 
         [Fact]
+        public void TimerRoundTakesTheOriginatorsNewOffset()
+        {
+            var tp = new TimeProvider();
+            int asked = 0;
+            // Round 1 reports common 9000 for instrument 5000, later rounds 9500.
+            tp.RegisterTimeOriginator(78, () => tp.NewTimeOffsetHandler(78, new InstrumentTime(5000, 78),
+                new CommonTime(m_pcOffset + (Interlocked.Increment(ref asked) == 1 ? 9000 : 9500)), InstrumentTime.MinValue, false, null));
+            try
+            {
+                // Timer rounds (1 s) begin 10 s after the last SNTP update; the third request follows two whole rounds.
+                Assert.True(SpinWait.SpinUntil(() => asked >= 3, 20000));
+                Assert.Equal(m_pcOffset + 9600, tp.ConvertToCommonTime(new InstrumentTime(5100, 78)).Ticks);
+            }
+            finally
+            {
+                tp.DeregisterTimeOriginator(78);
+            }
+        }
+
+        [Fact]
         public void TimeSourceFollowsPrioritiesAndExpiry()
         {
             var tp = new TimeProvider { HaveNshOrEsh = false };
