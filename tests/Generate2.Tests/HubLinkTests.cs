@@ -65,12 +65,11 @@ namespace Generate2.Tests
                 Until(() => Sent(@"NSH\1A").Length > nSent + 3);
 
                 // A stopped hub stops the TMS timer; back with its clock restarted, the slots follow it.
-                InstrumentTime before = tp.LatestNSHTime;
                 m_Hub.Kill();
                 Until(() => !tms.IsRunning, 30);
                 StartHub();
                 Until(() => tms.IsRunning && Sent(@"NSH\1A").Length >= 5, 30);
-                Assert.True(tp.LatestNSHTime < before);
+                Until(() => Math.Abs(HubSeconds() - (PCInstrumentTime.Now.Ticks - tp.LatestDifference) / 1e7) < 0.05);
                 AssertSlots(Sent(@"NSH\1A"), 0.2, tp);
 
                 output.Close();
