@@ -165,11 +165,6 @@ namespace Generate2
                 + (eFlags == GPSFlags.VTGGGA || eFlags == GPSFlags.GGA ? Gga(time, dLat, dLong, dDepth, gpsQuality) : "");
         }
 
-        private static string Hdt(double dHeading)
-        {
-            return Nmea("HEHDT", Number(Angle(dHeading), "0.00"), "T");
-        }
-
         /// <summary>
         /// The roll of the TSS (Hippy) convention, asin(sin roll cos pitch), from Tate-Bryan angles in degrees.
         /// </summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Text;
+using Ixmebex.Communication;
 
 namespace Generate2
 {
@@ -67,7 +68,7 @@ namespace Generate2
                     sTelegram = Nmea("GPZDA", Time(timeInMessage), timeInMessage.ToString("dd,MM,yyyy", m_invariant), "00", "00");
                     break;
                 case TelegramTypes.HEHDT:
-                    sTelegram = Nmea("HEHDT", Number(Angle(dHeading), "0.00"), "T");
+                    sTelegram = Hdt(dHeading);
                     break;
                 case TelegramTypes.HCHDM:
                     sTelegram = Nmea("HCHDM", Number(Angle(dHeading), "0.00"), "M");
@@ -160,13 +161,8 @@ namespace Generate2
         /// </summary>
         private static string Nmea(params string[] fields)
         {
-            string sBody = string.Join(",", fields);
-            int nChecksum = 0;
-            foreach (char c in sBody)
-            {
-                nChecksum ^= c;
-            }
-            return "$" + sBody + "*" + nChecksum.ToString("X2") + "\r\n";
+            string sSentence = "$" + string.Join(",", fields);
+            return sSentence + DataFormatters.GetNMEAChecksumString(sSentence) + "\r\n";
         }
 
         private static string Gga(DateTime time, double dLat, double dLong, double dDepth, GPSFixQuality gpsQuality)
@@ -181,6 +177,11 @@ namespace Generate2
         {
             return Nmea("GPVTG", Number(Angle(dCMG), "0.00"), "T", "", "M", Number(dSpeed * m_dKnotsPerMs, "0.00"), "N",
                 Number(dSpeed * 3.6, "0.00"), "K", Mode(gpsQuality));
+        }
+
+        private static string Hdt(double dHeading)
+        {
+            return Nmea("HEHDT", Number(Angle(dHeading), "0.00"), "T");
         }
 
         private static string Time(DateTime time)

@@ -1,7 +1,6 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
-using System.Threading;
 using Ixmebex.Helpers;
 using Ixmebex.Time;
 
@@ -31,9 +30,7 @@ namespace Ixmebex.Communication
             {
                 m_Client.JoinMulticastGroup(IPAddress.Parse(sReceiveIPAddress));
             }
-            Thread thread = new Thread(Receive);
-            thread.IsBackground = true;
-            thread.Start();
+            SimpleThread.Start(Receive, null);
         }
 
         /// <summary>The settings string.</summary>
@@ -69,7 +66,7 @@ namespace Ixmebex.Communication
             return true;
         }
 
-        private void Receive()
+        private void Receive(object state)
         {
             try
             {

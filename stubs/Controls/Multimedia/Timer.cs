@@ -12,8 +12,6 @@ namespace Multimedia
     /// </summary>
     public enum TimerMode
     {
-        /// <summary>Tick once, then stop.</summary>
-        OneShot,
         /// <summary>Tick every Period until stopped.</summary>
         Periodic
     }
@@ -34,7 +32,7 @@ namespace Multimedia
         public event EventHandler Tick;
 
         /// <summary>
-        /// Periodic or one-shot.
+        /// Periodic, the one mode the callers use.
         /// </summary>
         public TimerMode Mode { get; set; } = TimerMode.Periodic;
 
@@ -50,7 +48,7 @@ namespace Multimedia
         public int Resolution { get; set; } = 1;
 
         /// <summary>
-        /// True from Start until Stop (or the tick of a one-shot timer).
+        /// True from Start until Stop.
         /// </summary>
         public bool IsRunning => m_thread != null;
 
@@ -101,7 +99,6 @@ namespace Multimedia
         {
             Stopwatch clock = Stopwatch.StartNew();
             double due = 0;
-            bool once;
             while (true)
             {
                 lock (m_lock)
@@ -116,17 +113,8 @@ namespace Multimedia
                     {
                         return;
                     }
-                    once = Mode == TimerMode.OneShot;
-                    if (once)
-                    {
-                        m_thread = null;
-                    }
                 }
                 Tick?.Invoke(this, EventArgs.Empty);
-                if (once)
-                {
-                    return;
-                }
                 due = Math.Max(due, clock.Elapsed.TotalMilliseconds - Period);
             }
         }
