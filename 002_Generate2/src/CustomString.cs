@@ -48,8 +48,8 @@ namespace Generate2
         }
 
         /// <summary>
-        /// Stores the unescaped bytes and options and closes, or says an escape is invalid and
-        /// stays open.
+        /// Stores the unescaped bytes and options and closes, or says an escape or the dynamic
+        /// fields' delimiter is invalid and stays open.
         /// </summary>
         protected override void OnOK()
         {
@@ -61,6 +61,11 @@ namespace Generate2
             catch (ArgumentException)
             {
                 MessageBox.Show("Invalid escape in the custom string", "Error");
+                return;
+            }
+            if (chkDynamic.Checked && txtbxDelimiter.Text.Length != 2)
+            {
+                MessageBox.Show("The delimiter of dynamic fields is two characters, the opening and the closing one", "Error");
                 return;
             }
             m_telegramSettings.CustomString = bytes;

@@ -88,9 +88,9 @@ namespace Generate2
                     sTelegram = Nmea("PANZHRP", sHeading, sRoll, sPitch);
                     break;
                 case TelegramTypes.PSXN10:
-                    // Seatex $PSXN,10: token (none), roll, pitch, heading (radians), heave (m, positive down).
+                    // Seatex $PSXN,10: token (none), roll, pitch (radians), heave (m, positive down).
                     sTelegram = Nmea("PSXN", "10", "", Number(dRoll * Math.PI / 180.0, "0.000000"), Number(dPitch * Math.PI / 180.0, "0.000000"),
-                        Number(Angle(dHeading) * Math.PI / 180.0, "0.000000"), sDepth);
+                        sDepth);
                     break;
                 case TelegramTypes.PSXN23:
                     // Seatex $PSXN,23: roll, pitch, heading (degrees), heave (m, positive down).

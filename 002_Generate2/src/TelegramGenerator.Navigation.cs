@@ -157,9 +157,11 @@ namespace Generate2
             // Id, PD4 or PD5, the byte count (set below); earth coordinates, tilts used, four beams, 600 kHz.
             writer.Write(new byte[] { 0x7D, (byte)(bPd5 ? 1 : 0), 0, 0, 0xE3 });
             velocities(bBottom);
+            // A range the field cannot hold is sent as "no bottom found".
+            double dRange = Math.Round(dAltitude * 100);
             for (int i = 0; i < 4; i++)
             {
-                writer.Write((ushort)(bBottom ? Math.Round(dAltitude * 100) : 0));
+                writer.Write((ushort)(bBottom && dRange <= ushort.MaxValue ? dRange : 0));
             }
             // Bottom status: good, or low echo amplitude on every beam, with low correlation for bad data.
             writer.Write((byte)(bBottom ? 0 : eMode == DVLMode.BadData ? 0xFF : 0xAA));

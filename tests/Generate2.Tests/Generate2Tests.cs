@@ -445,6 +445,23 @@ namespace Generate2.Tests
         }
 
         [Fact]
+        public void CustomStringRefusesADynamicDelimiterThatIsNotAPair()
+        {
+            TelegramSettings settings = new TelegramSettings();
+            using (CustomString dialog = new CustomString(settings))
+            {
+                dialog.Show();
+                Set(dialog, "chkDynamic", true);
+                Set(dialog, "txtbxDelimiter", "");
+                Assert.Equal("The delimiter of dynamic fields is two characters, the opening and the closing one", Message(() => Click(dialog, "btnOK")));
+                Assert.False(settings.CustomStringDynamic);
+                Set(dialog, "txtbxDelimiter", "[]");
+                Click(dialog, "btnOK");
+                Assert.Equal(new object[] { true, "[]" }, new object[] { settings.CustomStringDynamic, settings.CustomStringDelimiter });
+            }
+        }
+
+        [Fact]
         public void WaterDepthRefusesANegativeDepth()
         {
             string message = null;

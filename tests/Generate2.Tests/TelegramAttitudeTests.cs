@@ -124,7 +124,7 @@ namespace Generate2.Tests
         [InlineData(TelegramTypes.OCTANS_STD1, false, "PHTRO,10.50,P,20.25,T|HEHDT,123.46,T")]
         [InlineData(TelegramTypes.JAVAD_ATT, true, "GPATT,030405.67,123.46,-10.50,20.25,0.10,0.20,0.10,0,1,1")]
         [InlineData(TelegramTypes.PANZHRP, false, "PANZHRP,123.46,20.25,-10.50")]
-        [InlineData(TelegramTypes.PSXN10, false, "PSXN,10,,0.353429,-0.183260,2.154783,12.30")]
+        [InlineData(TelegramTypes.PSXN10, false, "PSXN,10,,0.353429,-0.183260,12.30")]
         [InlineData(TelegramTypes.PSXN23, false, "PSXN,23,20.25,-10.50,123.46,12.30")]
         [InlineData(TelegramTypes.PSON2, false, "PSON2,030405.67,5030.00000,N,00115.00000,W,123.46,20.25,-10.50,12.30")]
         [InlineData(TelegramTypes.PISCES, false, "PISCES,87.70")]

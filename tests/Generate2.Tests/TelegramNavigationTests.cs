@@ -20,9 +20,10 @@ namespace Generate2.Tests
     {
         static readonly DateTime m_time = new DateTime(2024, 1, 2, 3, 4, 5, 678, DateTimeKind.Utc);
 
-        static byte[] Make(TelegramTypes eType, TelegramSettings settings, int nSecond = 5, GPSFixQuality eQuality = GPSFixQuality.RTKFloat)
+        static byte[] Make(TelegramTypes eType, TelegramSettings settings, int nSecond = 5, GPSFixQuality eQuality = GPSFixQuality.RTKFloat,
+            double dWaterDepth = 100.5)
         {
-            return TelegramGenerator.SendTelegram(eType, 1.5, -2.25, 370.5, 12.34, 100.5, 0, 3, "31N", 0.3, -0.4, -0.5, 0, 90, 0.5,
+            return TelegramGenerator.SendTelegram(eType, 1.5, -2.25, 370.5, 12.34, dWaterDepth, 0, 3, "31N", 0.3, -0.4, -0.5, 0, 90, 0.5,
                 eQuality, null, m_time.AddSeconds(nSecond - 5), settings ?? new TelegramSettings());
         }
 
@@ -100,6 +101,14 @@ namespace Generate2.Tests
         {
             byte[] pd = Make(TelegramTypes.DVLPD4, new TelegramSettings { DVLDataMode = eMode });
             Assert.Equal(new[] { -32768, 0, nStatus, nWaterEast }, new int[] { BitConverter.ToInt16(pd, 5), BitConverter.ToUInt16(pd, 13), pd[21], BitConverter.ToInt16(pd, 22) });
+        }
+
+        [Fact]
+        public void PdRangeTheFieldCannotHoldIsSentAsNoBottom()
+        {
+            byte[] pd = Make(TelegramTypes.DVLPD4, null, dWaterDepth: 1500.5);
+            // Bottom lock still, but the four vertical ranges say no bottom found rather than wrap.
+            Assert.Equal(new[] { 0, 0, 0, 0, 0 }, new[] { (int)pd[21] }.Concat(Enumerable.Range(0, 4).Select(i => (int)BitConverter.ToUInt16(pd, 13 + 2 * i))));
         }
 
         [Theory]
