@@ -284,7 +284,7 @@ namespace Generate2
 		}
 
 		/// <summary>
-		/// Fields are set directly here, so loading does not open or close the serial port.
+		/// Fields are set directly here, then the serial port is opened or closed once to match them.
 		/// Defaults match the field initialisers.
 		/// </summary>
 		public void Import(XmlElement element, XmlDocument document)
@@ -292,6 +292,7 @@ namespace Generate2
 			bEnableLSITL = XMLHelper.LoadAttribute(element, "EnableLSITL", false);
 			sLSITLPort = XMLHelper.LoadAttribute(element, "LSITLPort", "");
 			nLSITLBaudRate = XMLHelper.LoadAttribute(element, "LSITLBaud", 115200);
+			UpdateLSITL();
 
 			m_dCASIUSRadius = XMLHelper.LoadAttribute(element, "CASIUSRadius", 100.0);
 			m_dCASIUSOffsetAngle = XMLHelper.LoadAttribute(element, "CASIUSOffsetAngle", 0.0);

@@ -231,6 +231,7 @@ namespace Generate2
             if (m_nsh.IsConnected())
             {
                 m_mmTmsTimer.Start();
+                NSHConnectedHandler(sender, null);
             }
             else
             {
@@ -243,9 +244,21 @@ namespace Generate2
             m_timeProvider.SendTMS();
         }
 
+        /// <summary>
+        /// Takes the hub's port list and connects the rows on those ports again, so their device
+        /// and framing reach the hub that has just connected.
+        /// </summary>
         public void NSHConnectedHandler(object sender, System.EventArgs ea)
         {
             m_NSHPorts = m_nsh.GetAvailablePorts();
+            foreach (XPTable.Models.Row row in tableModel1.Rows)
+            {
+                TelegramConfig tele = row.Tag as TelegramConfig;
+                if (tele != null && tele.serialSettings != null && m_NSHPorts.Contains(tele.serialSettings.PortName))
+                {
+                    tele.Connect();
+                }
+            }
         }
 
         internal void SetSimulation(Simulation sim)

@@ -176,9 +176,10 @@ namespace Generate2
                     m_portSettings = serialSettings.Settings;
                     break;
 
-                // A PortType of "None" leaves the telegram without a connection. The timer is then
-                // never created or started.
+                // A PortType of "None" leaves the telegram without a connection. Its timer takes the
+                // rate read, and is started once a port is given.
                 case "None":
+                    Initialise();
                     return success;
 
                 default:

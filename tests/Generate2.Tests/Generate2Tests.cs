@@ -267,6 +267,23 @@ namespace Generate2.Tests
                 Assert.Equal(new object[] { 4800, Parity.Odd, 7, StopBits.Two }, new object[] { port.BaudRate, port.Parity, port.Databits, port.Stopbits });
             }
         }
+
+        [Fact]
+        public void ARowSavedWithNoPortSendsAtItsRateOnceGivenOne()
+        {
+            using (UdpClient receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (App app = new App(Temp("<Outputs><TelegramConfig Type=\"HEHDT\" PortType=\"None\" TelegramRate=\"2\" /></Outputs>")))
+            {
+                receiver.Client.ReceiveTimeout = 3000;
+                Assert.True(app.Config(0).CreatePort(new NetworkSettings(IPAddress.Loopback, IPAddress.Loopback, ((IPEndPoint)receiver.Client.LocalEndPoint).Port, eNetworkType.Unicast)));
+                IPEndPoint from = null;
+                receiver.Receive(ref from);
+                Stopwatch watch = Stopwatch.StartNew();
+                receiver.Receive(ref from);
+                receiver.Receive(ref from);
+                Assert.InRange(watch.Elapsed.TotalSeconds, 0.8, 1.2);
+            }
+        }
         #endregion
 
         #region Outputs table and port dialogs (jobs 4, 5)
@@ -406,6 +423,22 @@ namespace Generate2.Tests
                 double[] v = null;
                 for (int i = 0; i < 50 && (v = Values(app.Sim, DateTime.UtcNow))[0] != 2.5; i++) Thread.Sleep(100);
                 Assert.Equal(new[] { 2.5, -1.5, 45 }, new[] { v[0], v[2], v[4] });
+            }
+        }
+
+        [Fact]
+        public void LodestarInTheLoopFromAFileReadsItsPort()
+        {
+            using (new Socat(36, 37))
+            using (App app = new App(Temp("<SimulationSettings EnableLSITL=\"true\" LSITLPort=\"/dev/ttyS36\" LSITLBaud=\"115200\" />")))
+            using (FileStream far = new FileStream("/dev/ttyS37", FileMode.Open, FileAccess.Write))
+            {
+                byte[] son2 = Encoding.ASCII.GetBytes(":120003000 002000 001000 045000 1A\r\n");
+                far.Write(son2, 0, son2.Length);
+                far.Flush();
+                double[] v = null;
+                for (int i = 0; i < 50 && (v = Values(app.Sim, DateTime.UtcNow))[4] != 45; i++) Thread.Sleep(100);
+                Assert.Equal(new[] { 1.0, 2, 45 }, new[] { v[0], v[2], v[4] });
             }
         }
 

@@ -45,30 +45,30 @@ namespace Generate2.Tests
             CommunicationFactory comms = F<CommunicationFactory>(output, "m_communication");
             try
             {
+                // A .gen file's rows, loaded as at start, before the hub has listed its ports: they connect when it does.
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(@"<Outputs><TelegramConfig Type='GGA' SerialName='NSH\1A' SerialBaud='BAUD19200' TelegramRate='5' /><TelegramConfig Type='PPS' SerialName='NSH\3A' IsTrigger='true' TelegramRate='1' /></Outputs>");
+                output.Import(doc.DocumentElement);
                 Until(() => tms.IsRunning);
                 Until(() => Math.Abs(HubSeconds() - (PCInstrumentTime.Now.Ticks - tp.LatestDifference) / 1e7) < 0.05);
                 TriggerConfigurationForm trigger = new TriggerConfigurationForm(new TelegramConfig(NewSimulation(), comms, tp), comms);
                 Assert.Equal(new[] { @"NSH\3A", @"NSH\3B" }, F<ComboBox>(trigger, "m_TriggerCombo").Items.Cast<string>());
-
-                // A .gen file's rows, loaded once the hub has listed its ports.
-                XmlDocument doc = new XmlDocument();
-                doc.LoadXml(@"<Outputs><TelegramConfig Type='GGA' SerialName='NSH\1A' TelegramRate='5' /><TelegramConfig Type='PPS' SerialName='NSH\3A' IsTrigger='true' TelegramRate='1' /></Outputs>");
-                output.Import(doc.DocumentElement);
                 Until(() => Sent(@"NSH\1A").Length >= 8 && Sent(@"NSH\3A").Length >= 2);
                 AssertSlots(Sent(@"NSH\1A"), 0.2, tp);
                 AssertSlots(Sent(@"NSH\3A"), 1, null);
 
                 // The Serial dialog's change of framing reopens the port.
                 ((TelegramConfig)F<XPTable.Models.TableModel>(output, "tableModel1").Rows[0].Tag).SetPortSettings(ePortSettings.O_8_2);
-                Until(() => Lines(@"NSH\1A settings: 9600,8,O,2").Any());
+                Until(() => Lines(@"NSH\1A settings: 19200,8,O,2").Any());
                 int nSent = Sent(@"NSH\1A").Length;
                 Until(() => Sent(@"NSH\1A").Length > nSent + 3);
 
-                // A stopped hub stops the TMS timer; back with its clock restarted, the slots follow it.
+                // A stopped hub stops the TMS timer; back with its clock restarted, the row's framing is
+                // sent again and the slots follow the new clock.
                 m_Hub.Kill();
                 Until(() => !tms.IsRunning, 30);
                 StartHub();
-                Until(() => tms.IsRunning && Sent(@"NSH\1A").Length >= 5, 30);
+                Until(() => tms.IsRunning && Sent(@"NSH\1A").Length >= 5 && Lines(@"NSH\1A settings: 19200,8,O,2").Any(), 30);
                 Until(() => Math.Abs(HubSeconds() - (PCInstrumentTime.Now.Ticks - tp.LatestDifference) / 1e7) < 0.05);
                 AssertSlots(Sent(@"NSH\1A"), 0.2, tp);
 
