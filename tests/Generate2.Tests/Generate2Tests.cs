@@ -310,6 +310,24 @@ namespace Generate2.Tests
         }
 
         [Fact]
+        public void AnOffsetTypedAtTheFirstEditIsKept()
+        {
+            using (App app = new App(Temp("<Outputs><TelegramConfig Type=\"HEHDT\" PortType=\"None\" /></Outputs>")))
+            {
+                // The keys 3 and Enter into the editor's text box: key down, character, key up.
+                Control box = ClickCell(app.Table, 0, 5).Editor.Control.Controls[1];
+                foreach (var key in new[] { (Keys.D3, '3'), (Keys.Enter, '\r') })
+                {
+                    foreach (int msg in new[] { 0x100, 0x102, 0x101 })
+                    {
+                        Call(box, "WndProc", System.Windows.Forms.Message.Create(box.Handle, msg, (IntPtr)(msg == 0x102 ? key.Item2 : (int)key.Item1), IntPtr.Zero));
+                    }
+                }
+                Assert.Equal(3, app.Config(0).AmplitudeOffset);
+            }
+        }
+
+        [Fact]
         public void EachSettingsDialogsValueIsSavedAndReloaded()
         {
             var cases = new (TelegramTypes type, string control, object value, Func<TelegramSettings, object> read, object expected)[]

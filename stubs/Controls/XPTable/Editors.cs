@@ -116,6 +116,10 @@ namespace XPTable.Editors
 
         void ICellEditor.Load(Cell cell)
         {
+            // Mono's NumericUpDown ignores the next change of its text box after it rewrites the
+            // text with the same text, so a first typed key would be lost; emptying the box here
+            // makes the rewrite below a change.
+            m_upDown.Controls[1].Text = "";
             decimal value = Math.Max(m_upDown.Minimum, Math.Min(m_upDown.Maximum, Convert.ToDecimal(cell.Data)));
             string text = value.ToString("0.####", CultureInfo.InvariantCulture);
             m_upDown.DecimalPlaces = text.IndexOf('.') < 0 ? 0 : text.Length - text.IndexOf('.') - 1;
