@@ -443,6 +443,7 @@ namespace Ixmebex.Communication
                             // Marks the time provider as having a hub. RemoveController recomputes
                             // this flag when hubs go away.
                             m_TimeProvider.HaveNshOrEsh = true;
+                            bSuccess = true;
                         }
                     }
                         break;
@@ -457,6 +458,7 @@ namespace Ixmebex.Communication
                             iNavigationController.SubscribeTo_NavControllerPropertyChanged(NavControllerPropertyUpdateHandler, 0);
                             m_CommunicationControllers.Add(ControllerID, iNavigationController);
                             m_TimeProvider.HaveNshOrEsh = true;
+                            bSuccess = true;
                         }
                     }
                         break;
@@ -753,6 +755,7 @@ namespace Ixmebex.Communication
                             // below logs it and moves on to the next item.
                             m_CommunicationControllers.Add((DeviceUID)iNavigationController.UID, iNavigationController);
                             m_TimeProvider.HaveNshOrEsh = true;
+                            bloadOk = true;
                         }
                     }
                     catch (Exception e2)

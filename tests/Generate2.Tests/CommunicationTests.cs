@@ -104,7 +104,7 @@ namespace Generate2.Tests
                 var hub = new NavControllerDeviceUID();
                 // OutputControl.Initialize's three calls.
                 factory.AddController(ControllerType.GENERATE, new DeviceUID());
-                factory.AddController(ControllerType.NSH, hub);
+                Assert.True(factory.AddController(ControllerType.NSH, hub));
                 factory.AddController(ControllerType.TCP, new DeviceUID());
                 Assert.IsType<NavigationSensorHub>(factory.GetCommunicatonsController(hub));
                 Assert.Equal(new[] { "Serial Resource Provider", "NSH 192.168.179.1", "Ethernet Resource Provider" }, factory.GetAvailableControllers());
@@ -157,7 +157,7 @@ namespace Generate2.Tests
             var uid = new NavControllerDeviceUID();
             try
             {
-                first.AddController(ControllerType.NSH, uid);
+                Assert.True(first.AddController(ControllerType.EthernetSerialHub, uid));
                 XmlDocument doc = new XmlDocument();
                 XmlElement root = doc.CreateElement("Comms");
                 first.Save(doc, root);
@@ -170,7 +170,7 @@ namespace Generate2.Tests
                 hub["HSHPorts"].RemoveAll();
                 new NCUPortDescriptor("NSH\\7B", 4101, 4102, "Trigger", "", 2, 4800).Save(doc, hub["HSHPorts"]);
 
-                second.Load(root["NSHs"]);
+                Assert.True(second.Load(root["NSHs"]));
                 INavigationController loaded = second.GetFirstNavigationController();
                 ((NavigationSensorHub)loaded).UnInitialise();
                 Assert.Equal(uid, loaded.UID);

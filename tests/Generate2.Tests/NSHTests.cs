@@ -156,18 +156,25 @@ namespace Generate2.Tests
             List<FPGAUpdateStatus> stages = new List<FPGAUpdateStatus>();
             Func<ushort, bool> upload = n => bFpga
                 ? m_Nsh.UpdateFPGA(image, n, (o, e) => { lock (stages) stages.Add(e.Status); }, "U2")
-                : m_Nsh.UpdateFirmware(image, n, (o, e) => progress.Add(e.PercentageComplete));
+                : m_Nsh.UpdateFirmware(image, n, (o, e) => { lock (progress) progress.Add(e.PercentageComplete); });
+            // The upload runs on the thread pool; a second one cannot start while it does.
             Assert.True(upload(nSum));
+            Assert.False(upload(nSum));
             if (bFpga)
             {
                 FPGAUpdateStatus[] all = { FPGAUpdateStatus.XModem, FPGAUpdateStatus.CRC, FPGAUpdateStatus.Erase, FPGAUpdateStatus.Program, FPGAUpdateStatus.Verify };
-                Until(() => { lock (stages) return stages.Last() == FPGAUpdateStatus.Idle && all.All(stages.Contains); });
+                Until(() => { lock (stages) return all.All(stages.Contains) && stages.Last() == FPGAUpdateStatus.Idle; });
             }
             else
             {
-                Assert.Equal(new double[] { 12.8, 25.6, 38.4, 51.2, 64, 76.8, 89.6, 100 }, progress.Select(p => Math.Round(p, 1)));
+                Until(() => Printed("Software Load accepted"));
+                lock (progress)
+                {
+                    Assert.Equal(new double[] { 12.8, 25.6, 38.4, 51.2, 64, 76.8, 89.6, 100 }, progress.Select(p => Math.Round(p, 1)));
+                }
             }
-            Assert.False(upload((ushort)(nSum + 1)));
+            Assert.True(upload((ushort)(nSum + 1)));
+            Until(() => Printed("Load refused"));
         }
 
         [Fact]

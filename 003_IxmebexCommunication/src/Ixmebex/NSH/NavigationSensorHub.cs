@@ -1395,7 +1395,8 @@ namespace Ixmebex.NSH
 
                     XModemTransmitData xmtd = new XModemTransmitData(firmware, PacketSentEvent);
 
-                    bResult = XModemTransmitThread(xmtd);
+                    bResult = System.Threading.ThreadPool.QueueUserWorkItem(new
+                        System.Threading.WaitCallback(XModemTransmitThread), xmtd);
                 }
             }
             catch (Exception e)
@@ -1425,7 +1426,8 @@ namespace Ixmebex.NSH
 
                     XModemTransmitData xmtd = new XModemTransmitData(fpga_image, new EventHandler<XModemStatusEventArgs>(FPGAXModemPacketReceivedEvent));
 
-                    bResult = FPGAXModemTransmitThread(xmtd);
+                    bResult = System.Threading.ThreadPool.QueueUserWorkItem(new
+                        System.Threading.WaitCallback(FPGAXModemTransmitThread), xmtd);
                 }
             }
             catch (Exception e)
@@ -1443,7 +1445,7 @@ namespace Ixmebex.NSH
             m_FPGAStatusEventHander(this, ev);
         }
 
-        private bool FPGAXModemTransmitThread(Object o)
+        private void FPGAXModemTransmitThread(Object o)
         {
             XModemTransmitData xmtd = o as XModemTransmitData;
             try
@@ -1457,7 +1459,6 @@ namespace Ixmebex.NSH
                 if (m_XModem.XmodemTransmit(xmtd.Bytes, xmtd.Bytes.Length, 20) > 0)
                 {
                     m_bFPGAMode = FPGAUpdateStatus.CRC;
-                    return true;
                 }
             }
             catch (Exception)
@@ -1475,10 +1476,9 @@ namespace Ixmebex.NSH
                 m_bXModemMode = false;
                 Transmit("\r");
             }
-            return false;
         }
 
-        private bool XModemTransmitThread(Object o)
+        private void XModemTransmitThread(Object o)
         {
             XModemTransmitData xmtd = o as XModemTransmitData;
             try
@@ -1487,7 +1487,7 @@ namespace Ixmebex.NSH
                 {
                     m_XModem.PacketSent += xmtd.EvHandler;
                 }
-                return m_XModem.XmodemTransmit(xmtd.Bytes, xmtd.Bytes.Length, 20) > 0;
+                m_XModem.XmodemTransmit(xmtd.Bytes, xmtd.Bytes.Length, 20);
             }
             catch (Exception)
             {
@@ -1502,7 +1502,6 @@ namespace Ixmebex.NSH
                 m_bXModemMode = false;
                 Transmit("\r");
             }
-            return false;
         }
 
 
