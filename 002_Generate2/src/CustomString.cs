@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
@@ -14,9 +13,6 @@ namespace Generate2
     /// </summary>
     public class CustomString : OKDialog
     {
-        // Latin-1 maps each byte to the char of the same number and back.
-        private static readonly Encoding m_Latin1 = Encoding.GetEncoding(28591);
-
         private TelegramSettings m_telegramSettings;
         private TextBox txtbxString;
         private CheckBox chkNMEA;
@@ -56,7 +52,7 @@ namespace Generate2
             byte[] bytes;
             try
             {
-                bytes = m_Latin1.GetBytes(Regex.Unescape(txtbxString.Text));
+                bytes = TelegramGenerator.m_Latin1.GetBytes(Regex.Unescape(txtbxString.Text));
             }
             catch (ArgumentException)
             {

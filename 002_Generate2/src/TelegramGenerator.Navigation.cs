@@ -13,7 +13,7 @@ namespace Generate2
     public static partial class TelegramGenerator
     {
         // Latin-1 maps each byte to the char of the same number and back.
-        private static readonly Encoding m_Latin1 = Encoding.GetEncoding(28591);
+        internal static readonly Encoding m_Latin1 = Encoding.GetEncoding(28591);
 
         // The types whose layout no published description gives: each follows the plainest NMEA
         // sentence, addressed by the type's name and carrying these named values in this order.

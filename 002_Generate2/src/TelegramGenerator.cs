@@ -74,7 +74,7 @@ namespace Generate2
                     sTelegram = Nmea("HCHDM", Number(Angle(dHeading), "0.00"), "M");
                     break;
                 case TelegramTypes.GGA_HDT:
-                    sTelegram = Gga(timeInMessage, dLat, dLong, dDepth, gpsQuality) + Nmea("GPHDT", Number(Angle(dHeading), "0.00"), "T");
+                    sTelegram = Gga(timeInMessage, dLat, dLong, dDepth, gpsQuality) + Hdt(dHeading, "GP");
                     break;
                 case TelegramTypes.DBS:
                     sTelegram = Nmea("SDDBS", DepthUnits(dWaterDepth));
@@ -179,9 +179,9 @@ namespace Generate2
                 Number(dSpeed * 3.6, "0.00"), "K", Mode(gpsQuality));
         }
 
-        private static string Hdt(double dHeading)
+        private static string Hdt(double dHeading, string sTalker = "HE")
         {
-            return Nmea("HEHDT", Number(Angle(dHeading), "0.00"), "T");
+            return Nmea(sTalker + "HDT", Number(Angle(dHeading), "0.00"), "T");
         }
 
         private static string Time(DateTime time)

@@ -20,7 +20,7 @@ using Xunit;
 namespace Generate2.Tests
 {
     /// <summary>
-    /// Communications library (job 19). Serial cases need socat and the pty ioctl stand-in
+    /// Communications library. Serial cases need socat and the pty ioctl stand-in
     /// (LD_PRELOAD); network cases run on loopback inside the test namespace.
     /// </summary>
     public class CommunicationTests
@@ -76,15 +76,6 @@ namespace Generate2.Tests
                 s += Encoding.ASCII.GetString(e.DataPkt.GetBytes());
             }
             return s;
-        }
-
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            int n = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return n;
         }
 
         [Fact]
@@ -192,7 +183,7 @@ namespace Generate2.Tests
         [InlineData("Multicast", "239.7.7.7")]
         public void UdpPortsSendAndReceive(string sMode, string sAddress)
         {
-            int a = FreePort(), b = FreePort();
+            int a = Ixmebex.IPHelpers.GetFreePort(IPAddress.Loopback), b = Ixmebex.IPHelpers.GetFreePort(IPAddress.Loopback);
             var controller = new EthernetController();
             ICommunicationDevice left = controller.GetPort(EthernetHelpers.FormatUDPSettings((UDPTransferMode)Enum.Parse(typeof(UDPTransferMode), sMode), sAddress, b, UDPTransferMode.Unicast, "127.0.0.1", a), null);
             ICommunicationDevice right = controller.GetPort(string.Format("UDP//Unicast-127.0.0.1:{0};{1}-{2}:{3}", a, sMode, sAddress, b), null);

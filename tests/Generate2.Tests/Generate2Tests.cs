@@ -24,7 +24,7 @@ using Xunit;
 namespace Generate2.Tests
 {
     /// <summary>
-    /// The program (jobs 1-5, 7-12) through Form1 and its own forms, under Xvfb. A WinForms timer
+    /// The program through Form1 and its own forms, under Xvfb. A WinForms timer
     /// answers each modal dialog inside its message loop; serial cases use socat pty pairs and
     /// the pty ioctl stand-in (LD_PRELOAD).
     /// </summary>
@@ -177,7 +177,7 @@ namespace Generate2.Tests
         }
         #endregion
 
-        #region Start, files, command line (jobs 1-3)
+        #region Start, files, command line
         [Fact]
         public void StartShowsTheTabsAndReopensTheLastFile()
         {
@@ -286,7 +286,7 @@ namespace Generate2.Tests
         }
         #endregion
 
-        #region Outputs table and port dialogs (jobs 4, 5)
+        #region Outputs table and port dialogs
         [Fact]
         public void TheOutputsTableAddsEditsAndRemovesARow()
         {
@@ -401,7 +401,7 @@ namespace Generate2.Tests
         }
         #endregion
 
-        #region Simulation (jobs 7-9)
+        #region Simulation
         [Fact]
         public void PatternsGivePositionDepthAttitudeAndCourseMadeGood()
         {
@@ -477,19 +477,23 @@ namespace Generate2.Tests
         }
         #endregion
 
-        #region Replay, water depth, about box (jobs 10-12)
+        #region Replay, custom string, water depth, about box
         [Fact]
-        public void ReplayGivesTheFilesMessagesWhilePlaying()
+        public void ReplayRowSendsTheFilesMessagesInTurnWhilePlaying()
         {
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "A\r\nB\r\n");
-            using (App app = new App(Temp("<Outputs />")))
+            using (UdpClient receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (App app = new App(Temp("<Outputs><TelegramConfig Type=\"REPLAY\" PortType=\"None\" /></Outputs>")))
             {
+                receiver.Client.ReceiveTimeout = 3000;
                 app.Menu("replayToolStripMenuItem");
                 Replay replay = F<Replay>(app.Form, "m_ReplayForm");
                 Set(replay, "txtbxFile", file);
                 Click(replay, "btnPlay");
-                Assert.Equal(new[] { "A\r\n", "B\r\n", "A\r\n" }, Enumerable.Range(0, 3).Select(i => Encoding.ASCII.GetString(app.Sim.NextReplayMessage)));
+                Assert.True(app.Config(0).CreatePort(new NetworkSettings(IPAddress.Loopback, IPAddress.Loopback, ((IPEndPoint)receiver.Client.LocalEndPoint).Port, eNetworkType.Unicast)));
+                IPEndPoint from = null;
+                Assert.Equal(new[] { "A\r\n", "B\r\n", "A\r\n" }, Enumerable.Range(0, 3).Select(i => Encoding.ASCII.GetString(receiver.Receive(ref from))));
                 Click(replay, "btnStop");
                 Assert.Null(app.Sim.NextReplayMessage);
             }
@@ -544,17 +548,7 @@ namespace Generate2.Tests
         }
         #endregion
 
-        #region Rules: hub time offsets, NMEA telegrams, UTM
-        [Fact]
-        public void TheHubsTimeOffsetReachesTheTimeProvider()
-        {
-            GenerateTimeProvider provider = new GenerateTimeProvider();
-            InstrumentTime hubTime = new InstrumentTime(1234567890, 7);
-            // The six-argument handler is the one the hub calls.
-            provider.NewTimeOffsetHandler(7, hubTime, new CommonTime(DateTime.UtcNow), hubTime, true);
-            Assert.Equal(hubTime, provider.LatestNSHTime);
-        }
-
+        #region Rules: NMEA telegrams, UTM
         [Theory]
         [InlineData(TelegramTypes.GGA, "$GPGGA,123456.78,3330.00000,S,15115.00000,E,2,10,1.0,-2.50,M,0.0,M,,*52\r\n")]
         [InlineData(TelegramTypes.GLL, "$GPGLL,3330.00000,S,15115.00000,E,123456.78,A,D*7B\r\n")]

@@ -17,7 +17,7 @@ using Xunit;
 namespace Generate2.Tests
 {
     /// <summary>
-    /// The hub link (job 13) under Xvfb: OutputControl built as Form1 builds it, against the hub
+    /// The hub link under Xvfb: OutputControl built as Form1 builds it, against the hub
     /// stand-in on 127.0.0.1:4000 (the port Initialize connects to); then the slot rules of
     /// TelegramConfig's scheduled path.
     /// </summary>

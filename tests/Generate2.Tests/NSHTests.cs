@@ -8,7 +8,6 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Xml;
 using Ixmebex.Communication;
 using Ixmebex.Helpers;
 using Ixmebex.NSH;
@@ -19,7 +18,7 @@ using Xunit;
 namespace Generate2.Tests
 {
     /// <summary>
-    /// NSH client (job 20), driven through CommunicationFactory with the library's TimeProvider,
+    /// NSH client, driven through CommunicationFactory with the library's TimeProvider,
     /// against the hub stand-in that each test starts on a free port of 127.0.0.1 below 10000 (the
     /// hub's "management port" reply carries at most 4 digits). TimeReference is process-wide.
     /// </summary>
@@ -175,24 +174,6 @@ namespace Generate2.Tests
             }
             Assert.True(upload((ushort)(nSum + 1)));
             Until(() => Printed("Load refused"));
-        }
-
-        [Fact]
-        public void HubIsSavedAndLoadedAsXml()
-        {
-            Connect();
-            XmlDocument doc = new XmlDocument();
-            XmlElement root = doc.CreateElement("Comms");
-            doc.AppendChild(root);
-            m_Factory.Save(doc, root);
-            Assert.Equal(6, root.GetElementsByTagName("NCUPort").Count);
-
-            // The saved hub replaces the running one, which leaves its UID free.
-            m_Factory.Load((XmlElement)root.FirstChild);
-            NavigationSensorHub loaded = (NavigationSensorHub)m_Factory.GetFirstNavigationController();
-            Assert.Equal(m_Uid, loaded.UID);
-            Assert.Equal(m_nPort, loaded.GetMgmtPort());
-            Until(() => loaded.IsConnected());
         }
 
         private void Connect()

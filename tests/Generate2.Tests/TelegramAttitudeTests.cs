@@ -9,7 +9,7 @@ using Xunit;
 namespace Generate2.Tests
 {
     /// <summary>
-    /// The attitude, motion and depth telegrams (job 6). Pitch -10.5, roll 20.25, heading 123.456,
+    /// The attitude, motion and depth telegrams. Pitch -10.5, roll 20.25, heading 123.456,
     /// depth 12.3, water depth 100, depth rate -0.5, course 90 at 2 m/s; the Simulation and
     /// TelegramConfig cases need a display (Xvfb) and the UDP case the loopback namespace.
     /// </summary>

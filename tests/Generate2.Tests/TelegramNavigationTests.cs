@@ -1,20 +1,14 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
-using Ixmebex.Communication;
 using Xunit;
 
 namespace Generate2.Tests
 {
     /// <summary>
-    /// The DVL, position and navigation, time, custom and replay telegrams (job 6 and 10). Pitch 1.5,
+    /// The DVL, position and navigation, time and custom telegrams. Pitch 1.5,
     /// roll -2.25, heading 370.5, depth 12.34, water depth 100.5, at 0 N 3 E (zone 31N: northing 0,
     /// easting 500000), east 0.3, north -0.4 and depth rate -0.5 m/s, course 90 at 0.5 m/s, RTK float.
-    /// The replay case needs a display (Xvfb).
     /// </summary>
     public class TelegramNavigationTests
     {
@@ -36,30 +30,6 @@ namespace Generate2.Tests
         static string Nmea(string sBody)
         {
             return "$" + sBody + "*" + sBody.Aggregate(0, (x, c) => x ^ c).ToString("X2") + "\r\n";
-        }
-
-        [Fact]
-        public void ReplayRowSendsTheFilesMessagesInTurn()
-        {
-            string sFile = Path.GetTempFileName();
-            File.WriteAllText(sFile, "$AA,1\r\n$BB,2\r\n");
-            using (Replay replay = new Replay())
-            using (UdpClient receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                receiver.Client.ReceiveTimeout = 3000;
-                replay.Controls.Find("txtbxFile", false)[0].Text = sFile;
-                typeof(Replay).GetMethod("btnPlay_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(replay, new object[] { null, EventArgs.Empty });
-                GenerateTimeProvider timeProvider = new GenerateTimeProvider();
-                TelegramConfig config = new TelegramConfig(TelegramTypes.REPLAY, new Simulation(new LatLong(), new FixedSine(), new FixedSine(), new FixedSine(), new FixedSine(), replay),
-                    new CommunicationFactory(timeProvider, false), timeProvider);
-                Assert.True(config.CreatePort(new NetworkSettings(IPAddress.Loopback, IPAddress.Loopback,
-                    ((IPEndPoint)receiver.Client.LocalEndPoint).Port, eNetworkType.Unicast)));
-                IPEndPoint from = null;
-                string[] received = Enumerable.Range(0, 3).Select(i => Encoding.ASCII.GetString(receiver.Receive(ref from))).ToArray();
-                config.Disconnect();
-                Assert.Equal(new[] { "$AA,1\r\n", "$BB,2\r\n", "$AA,1\r\n" }, received);
-            }
-            File.Delete(sFile);
         }
 
         [Theory]

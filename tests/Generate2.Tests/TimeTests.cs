@@ -8,7 +8,7 @@ using Xunit;
 namespace Generate2.Tests
 {
     /// <summary>
-    /// Time library (job 17). TimeReference is process-wide, so these run alone, one by one.
+    /// Time library. TimeReference is process-wide, so these run alone, one by one.
     /// </summary>
     [CollectionDefinition("TimeReference", DisableParallelization = true)]
     [Collection("TimeReference")]

@@ -20,7 +20,7 @@ namespace Generate2.Tests
             return tree;
         }
 
-        // Job: UID value, equality by class and value, XML round trip, names, derived types.
+        // UID value, equality by class and value, XML round trip, names, derived types.
         [Fact]
         public void UIDs_ValueEqualityXmlNamesDerivedTypes()
         {
@@ -50,7 +50,7 @@ namespace Generate2.Tests
             Assert.Contains(typeof(USVReferenceFrameUID), BaseUID.GetDerivedTypes());
         }
 
-        // Job: the UID tree.
+        // The UID tree.
         [Fact]
         public void Tree_AddFindSortCloakMergeRemove()
         {
