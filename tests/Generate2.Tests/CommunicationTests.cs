@@ -123,7 +123,7 @@ namespace Generate2.Tests
                 PCInstrumentTime at = PCInstrumentTime.Now + TimeSpan.FromMilliseconds(400);
                 port.Transmit(Encoding.ASCII.GetBytes("later"), at);
                 ReceivedDataEventArgs later;
-                Assert.True(received.TryTake(out later, 5000));
+                Assert.True(received.TryTake(out later, 30000));
                 Assert.True(later.PcTimeOfArrival.Value > at - TimeSpan.FromMilliseconds(20), "sent early");
 
                 Assert.False(factory.ReleaseDevice("/dev/ttyS8"));

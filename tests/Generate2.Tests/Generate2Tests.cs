@@ -153,6 +153,17 @@ namespace Generate2.Tests
                 Array.ForEach(Form.OwnedForms, f => f.Dispose());
                 Form.Close();
                 Form.Dispose();
+                // Form1's close leaves the hub client that OutputControl.Initialize started polling:
+                // it is stopped once a poll already under way has ended, so it cannot reconnect.
+                OutputControl output = F<OutputControl>(Form, "outputControl1");
+                Ixmebex.NSH.NavigationSensorHub hub = F<Ixmebex.NSH.NavigationSensorHub>(output, "m_nsh");
+                hub.UnInitialise();
+                object poll = F<object>(hub, "m_TimeDateUpdateTimer");
+                while (F<int>(poll, "m_nBusy") != 0)
+                {
+                    Thread.Sleep(10);
+                }
+                F<CommunicationFactory>(output, "m_communication").RemoveController(hub.UID);
             }
         }
 

@@ -36,8 +36,8 @@ namespace Generate2.Tests
         public void OutputControlKeepsTimeWithTheHubAndSendsItsRowsAtTheirSlots()
         {
             Properties.Settings.Default.NSHAddress = "127.0.0.1";
-            StartHub();
             OutputControl output = new OutputControl();
+            StartHub();
             output.Initialize();
             output.SetSimulation(NewSimulation());
             GenerateTimeProvider tp = F<GenerateTimeProvider>(output, "m_timeProvider");

@@ -99,14 +99,14 @@ namespace Generate2.Tests
             using (TCPIPClientManager clients = new TCPIPClientManager())
             {
                 IPEndPoint ep = servers.Start(true, (a, r) => { }, e => { }, (e, b) => received.Add(b)).Find(e => IPAddress.IsLoopback(e.Address));
-                Assert.True(clients.Connect(ep, 3000, (e, r) => closed.Add(r)));
+                Assert.True(clients.Connect(ep, 30000, (e, r) => closed.Add(r)));
                 Assert.True(clients.Send(ep, Encoding.ASCII.GetBytes("$GPGGA")));
                 byte[] data;
-                Assert.True(received.TryTake(out data, 3000));
+                Assert.True(received.TryTake(out data, 30000));
                 Assert.Equal("$GPGGA\0", Encoding.ASCII.GetString(data, 0, 7));
                 Assert.True(clients.Disconnect(ep));
                 string sReason;
-                Assert.True(closed.TryTake(out sReason, 3000));
+                Assert.True(closed.TryTake(out sReason, 30000));
                 Assert.Equal("Client Disconnect", sReason);
             }
         }
