@@ -159,10 +159,7 @@ namespace Generate2.Tests
                 Ixmebex.NSH.NavigationSensorHub hub = F<Ixmebex.NSH.NavigationSensorHub>(output, "m_nsh");
                 hub.UnInitialise();
                 object poll = F<object>(hub, "m_TimeDateUpdateTimer");
-                while (F<int>(poll, "m_nBusy") != 0)
-                {
-                    Thread.Sleep(10);
-                }
+                NSHTests.Until(() => F<int>(poll, "m_nBusy") == 0);
                 F<CommunicationFactory>(output, "m_communication").RemoveController(hub.UID);
             }
         }

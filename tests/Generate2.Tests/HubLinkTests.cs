@@ -13,6 +13,7 @@ using System.Xml;
 using Ixmebex.Communication;
 using Ixmebex.Helpers;
 using Xunit;
+using static Generate2.Tests.NSHTests;
 
 namespace Generate2.Tests
 {
@@ -179,16 +180,6 @@ namespace Generate2.Tests
                 }
                 return double.Parse(sReply.Split(',')[1], Inv);
             }
-        }
-
-        static void Until(Func<bool> condition, int nSeconds = 20)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!condition() && watch.Elapsed.TotalSeconds < nSeconds)
-            {
-                Thread.Sleep(50);
-            }
-            Assert.True(condition());
         }
     }
 }

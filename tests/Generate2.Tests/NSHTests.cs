@@ -251,7 +251,7 @@ namespace Generate2.Tests
             }
         }
 
-        private static void Until(Func<bool> condition, int nSeconds = 20)
+        internal static void Until(Func<bool> condition, int nSeconds = 20)
         {
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition() && watch.Elapsed.TotalSeconds < nSeconds)
