@@ -206,9 +206,8 @@ namespace Ixmebex
          {
             IPInterfaceProperties adapterProperties = adapter.GetIPProperties();
             sb.AppendFormat("---------------------------------------------\r\n");
-            // The description is used as the format string, so a brace in it makes AppendFormat
-            // throw.
-            sb.AppendFormat(adapter.Description + "\r\n");
+            // Appended as plain text, so a brace in the description is kept as it is.
+            sb.Append(adapter.Description + "\r\n");
             sb.AppendFormat("  Name .................................... : {0}\r\n", adapter.Name);
             sb.AppendFormat("  Interface type .......................... : {0}\r\n", adapter.NetworkInterfaceType);
             sb.AppendFormat("  Physical (MAC) Address .................. : {0}\r\n", adapter.GetPhysicalAddress().ToString());
@@ -265,13 +264,12 @@ namespace Ixmebex
       /// Picks the up IPv4 loopback adapter and the fastest up non-loopback IPv4 adapter, and sets
       /// bestIPAddress to the last unicast address of that adapter, which may be IPv6.
       /// </summary>
-      static public void FindNetworkAdapters(NetworkInterface bestAdapter, ref NetworkInterface loopBackAdapter, ref IPAddress bestIPAddress)
+      static public void FindNetworkAdapters(ref NetworkInterface bestAdapter, ref NetworkInterface loopBackAdapter, ref IPAddress bestIPAddress)
       {
          NetworkInterface[] adapters = NetworkInterface.GetAllNetworkInterfaces();
 
          long speed = 0;
          bestIPAddress = IPAddress.Loopback;
-         // bestAdapter is a value parameter, so the choice made here is not seen by the caller.
          bestAdapter = null;
          loopBackAdapter = null;
          foreach (NetworkInterface adapter in adapters)

@@ -68,6 +68,9 @@ namespace Ixmebex
 
       public void Dispose()
       {
+         // Closing the socket leaves the groups and ends the receive thread.
+         if (m_MulticastReceiveSocket != null)
+            Stop();
       }
 
       public void Start(int nPortToUse)
@@ -95,15 +98,22 @@ namespace Ixmebex
          {
             try
             {
-               // A failure to join on one address is logged and stops the joins for the addresses
-               // after it.
+               // A failure to join on one address is logged and the joins go on with the
+               // addresses after it.
                m_CurrentlyAvailableIPAddresses = IPHelpers.GetAvailableIPAddresses(MulticastOnLocalHost);
 
                // Prepare subscription to the multicast
                foreach (IPAddress ipAddr in m_CurrentlyAvailableIPAddresses)
                {
-                  MulticastOption mcastOption = new MulticastOption(m_MulticastGroupIPAddr, ipAddr);
-                  m_MulticastReceiveSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, mcastOption);
+                  try
+                  {
+                     MulticastOption mcastOption = new MulticastOption(m_MulticastGroupIPAddr, ipAddr);
+                     m_MulticastReceiveSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, mcastOption);
+                  }
+                  catch (Exception excpt)
+                  {
+                     WindowsEvent.Log(excpt);
+                  }
                }
             }
             catch (Exception excpt)
@@ -143,10 +153,19 @@ namespace Ixmebex
                   // interface fails.
                   if (!m_CurrentlyAvailableIPAddresses.Exists(addr => addr.Equals(ipAddr)))
                   {
-                     // Prepare subscription to the multicast
-                     MulticastOption mcastOption = new MulticastOption(m_MulticastGroupIPAddr, ipAddr);
-                     m_MulticastReceiveSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, mcastOption);
-                     m_CurrentlyAvailableIPAddresses.Add(ipAddr);
+                     // A failed join is logged and tried again on the next change; the other
+                     // addresses are still joined.
+                     try
+                     {
+                        // Prepare subscription to the multicast
+                        MulticastOption mcastOption = new MulticastOption(m_MulticastGroupIPAddr, ipAddr);
+                        m_MulticastReceiveSocket.SetSocketOption(SocketOptionLevel.IP, SocketOptionName.AddMembership, mcastOption);
+                        m_CurrentlyAvailableIPAddresses.Add(ipAddr);
+                     }
+                     catch (Exception excpt)
+                     {
+                        WindowsEvent.Log(excpt);
+                     }
                   }
                }
             }
@@ -163,11 +182,18 @@ namespace Ixmebex
          {
             while (m_bIsStarted)
             {
-               // A new buffer each time, because handlers receive the array itself. Its length is
-               // always the full maximum, not the datagram length, and longer datagrams cause an
-               // exception that ends the thread.
+               // A new buffer each time, because handlers receive the array itself. It is cut to
+               // the datagram length; a datagram longer than the maximum, which Windows reports as
+               // MessageSize, is dropped and receiving goes on.
                byte[] data = new byte[m_nMaxMulticastReceiveSize];
-               m_MulticastReceiveSocket.Receive(data);
+               try
+               {
+                  Array.Resize(ref data, m_MulticastReceiveSocket.Receive(data));
+               }
+               catch (SocketException excpt) when (excpt.SocketErrorCode == SocketError.MessageSize)
+               {
+                  continue;
+               }
 
                if (ReceivedIPMulticastEvent != null)
                {

@@ -78,7 +78,12 @@ namespace Ixmebex
 
         public void Dispose()
         {
-           
+            using (m_MulticastSendSocketListLock.EnterWrite())
+            {
+                foreach (SocketInfo si in m_MulticastSendSocketList)
+                    si.Socket.Close();
+                m_MulticastSendSocketList.Clear();
+            }
         }
 
         public void Start()

@@ -71,6 +71,12 @@ namespace Ixmebex
 
       public void Dispose()
       {
+         using (m_SimpleMulticastSendSocketListLock.EnterWrite(33000))
+         {
+            foreach (SocketInfo curInfo in m_MulticastSendSocketList)
+               curInfo.Socket.Close();
+            m_MulticastSendSocketList.Clear();
+         }
       }
 
       /// <summary>

@@ -35,8 +35,8 @@ namespace Ixmebex
 
          try
          {
-            // The event is static, so it is shared by every instance; a callback from another
-            // client's connect can release this wait.
+            // The event belongs to this instance, and only the callback for the current
+            // m_TcpClient sets it, so no other connect can release this wait.
             m_ConnectionTimeoutEvent.Reset();
 
             string client = Convert.ToString(ForeignEndPoint.Address);
@@ -71,6 +71,9 @@ namespace Ixmebex
 
       private void CallBackMethod(IAsyncResult asyncresult)
       {
+         // A late callback from an earlier, timed-out attempt must not touch the current one.
+         if (asyncresult.AsyncState != m_TcpClient)
+            return;
          try
          {
             // Cleared first so that any early exit or exception leaves the client reported as not
@@ -153,6 +156,6 @@ namespace Ixmebex
          return ForeignEndPoint.ToString();
       }
 
-      static ManualResetEvent m_ConnectionTimeoutEvent = new ManualResetEvent(false);
+      ManualResetEvent m_ConnectionTimeoutEvent = new ManualResetEvent(false);
   }
 }

@@ -95,8 +95,7 @@ namespace Ixmebex
          }
          if (client != null)
          {
-            client.Send(data);
-            retVal = true;
+            retVal = client.Send(data);
          }
          return retVal;
       }

@@ -187,10 +187,12 @@ namespace Ixmebex
                     try
                     {
                         byte[] Buffer = new Byte[32768];
-                        // Reads at most 4096 bytes into a 32768-byte buffer. The whole buffer is
-                        // passed on, so the handler cannot tell how many bytes arrived.
-                        if (stream.Read(Buffer, 0, 4096) > 0)
+                        // Reads at most 4096 bytes into a 32768-byte buffer. The buffer is cut to
+                        // the bytes read before it is passed on.
+                        int nRead = stream.Read(Buffer, 0, 4096);
+                        if (nRead > 0)
                         {
+                            Array.Resize(ref Buffer, nRead);
                             if (NotifyDataReceivedEvent != null)
                                 NotifyDataReceivedEvent(ep, Buffer);
                         }
@@ -227,12 +229,13 @@ namespace Ixmebex
                     }
                 }
 
-                // The entry is removed on every normal exit from the loop, so m_ActiveClients
-                // holds only live connections.
+                // The entry is removed and the connection closed on every normal exit from the
+                // loop, so m_ActiveClients holds only live connections.
                 using (m_ActiveClientsLock.EnterWrite())
                 {
                     m_ActiveClients.Remove(ep);
                 }
+                client.Close();
             }
             catch(Exception e)
             {

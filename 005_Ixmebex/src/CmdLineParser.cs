@@ -277,8 +277,7 @@ namespace Ixmebex
                 //Does the file exist?
                 if (System.IO.File.Exists(debugCommandLineArgsFile))
                 {
-                    // Lines are joined with no separator, so each line should end in a space or
-                    // the last word on one line runs into the first word on the next.
+                    // Lines are joined with a space, so an option on each line stays its own word.
                     String lines = String.Empty;
 
                     FileStream fileStream = null;
@@ -299,7 +298,7 @@ namespace Ixmebex
                         {
                             if (singleLine.Length > 0)
                             {
-                                lines += singleLine;
+                                lines += singleLine + " ";
                             }
                         }
                     }
@@ -317,16 +316,15 @@ namespace Ixmebex
                     lines = lines.Replace('\r', ' ');
                     lines = lines.Replace('\n', ' ');
                     lines = lines.Replace('\t', ' ');
-                    // Longest runs go first; a run of more than seven spaces can still leave
-                    // doubles, which turn into empty tokens after the split.
+                    // Longest runs go first; doubles left by a run of more than seven spaces give
+                    // empty tokens, which the split drops.
                     lines = lines.Replace("    ", " ");
                     lines = lines.Replace("   ", " ");
                     lines = lines.Replace("  ", " ");
                     lines = lines.Trim();
 
-                    // An empty or missing file gives an array of one empty string, so the caller
-                    // still treats it as non-empty and uses it in place of the real command line.
-                    commandLineArgsFromFile = lines.Split(' ');
+                    // An empty file gives an empty array, so the caller keeps the real command line.
+                    commandLineArgsFromFile = lines.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 }
             }
             catch (Exception )

@@ -7,6 +7,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
 using Ixmebex;
 using Ixmebex.Security;
 using Microsoft.CSharp;
@@ -84,10 +86,28 @@ namespace Generate2.Tests
             simple.Send(IPAddress.Loopback);
             byte[] data;
             Assert.True(received.TryTake(out data, 3000));
-            Assert.Equal("hello".PadRight(4096, '\0'), Encoding.ASCII.GetString(data));
+            Assert.Equal("hello", Encoding.ASCII.GetString(data));
             Assert.True(received.TryTake(out data, 3000));
-            Assert.StartsWith("<127.0.0.1>  Port=" + nPort + " Count=0\0", Encoding.ASCII.GetString(data));
+            Assert.Equal("<127.0.0.1>  Port=" + nPort + " Count=0", Encoding.ASCII.GetString(data));
             receiver.Stop();
+        }
+
+        [Fact]
+        public void MulticastReceiverDisposedWithoutStopReceivesNoMore()
+        {
+            int nPort = IPHelpers.GetFreePort(IPAddress.Loopback);
+            BlockingCollection<byte[]> received = new BlockingCollection<byte[]>();
+            IPMulticastReceiver receiver = new IPMulticastReceiver();
+            receiver.ReceivedIPMulticastEvent += received.Add;
+            receiver.Start(nPort);
+            receiver.Dispose();
+            using (IPMulticastSender sender = new IPMulticastSender { MulticastSendPortStart = nPort, MulticastSendPortEnd = nPort })
+            {
+                sender.Start();
+                sender.Send(Encoding.ASCII.GetBytes("hello"));
+            }
+            byte[] data;
+            Assert.False(received.TryTake(out data, 1000));
         }
 
         [Fact]
@@ -103,12 +123,67 @@ namespace Generate2.Tests
                 Assert.True(clients.Send(ep, Encoding.ASCII.GetBytes("$GPGGA")));
                 byte[] data;
                 Assert.True(received.TryTake(out data, 30000));
-                Assert.Equal("$GPGGA\0", Encoding.ASCII.GetString(data, 0, 7));
+                Assert.Equal("$GPGGA", Encoding.ASCII.GetString(data));
                 Assert.True(clients.Disconnect(ep));
                 string sReason;
                 Assert.True(closed.TryTake(out sReason, 30000));
                 Assert.Equal("Client Disconnect", sReason);
             }
+        }
+
+        [Fact]
+        public void TcpServerClosesItsSideWhenThePeerCloses()
+        {
+            TCPIPServer server = new TCPIPServer(IPAddress.Loopback);
+            server.Start();
+            server.WaitUntilAboutToAccept();
+            using (TcpClient peer = new TcpClient())
+            {
+                peer.Connect(server.ListenerEndPoint);
+                peer.Client.Shutdown(SocketShutdown.Send);
+                peer.Client.ReceiveTimeout = 10000;
+                Assert.Equal(0, peer.Client.Receive(new byte[1]));
+            }
+            server.Stop();
+        }
+
+        [Fact]
+        public void TcpClientManagerSendReportsAFailedWrite()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            IPEndPoint ep = (IPEndPoint)listener.LocalEndpoint;
+            using (TCPIPClientManager clients = new TCPIPClientManager())
+            {
+                Assert.True(clients.Connect(ep, 30000, (e, r) => { }));
+                TcpClient peer = listener.AcceptTcpClient();
+                // A zero linger makes the close a reset, so the next write fails.
+                peer.Client.LingerState = new LingerOption(true, 0);
+                peer.Close();
+                listener.Stop();
+                Thread.Sleep(500);
+                Assert.False(clients.Send(ep, Encoding.ASCII.GetBytes("$GPGGA")));
+            }
+        }
+
+        [Fact]
+        public void TcpClientConnectIsNotEndedByAnotherClientsConnect()
+        {
+            // A listener with a backlog of 0 queues one connection; the next connect then waits
+            // until that one is accepted.
+            Socket busy = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+            busy.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+            busy.Listen(0);
+            new TcpClient().Connect((IPEndPoint)busy.LocalEndPoint);
+            TcpListener other = new TcpListener(IPAddress.Loopback, 0);
+            other.Start();
+            Task<bool> pending = Task.Run(() => new TCPIPClient((IPEndPoint)busy.LocalEndPoint).Connect(30000));
+            Thread.Sleep(500);
+            Assert.True(new TCPIPClient((IPEndPoint)other.LocalEndpoint).Connect(30000));
+            busy.Accept();
+            Assert.True(pending.Result);
+            other.Stop();
+            busy.Close();
         }
     }
 }
