@@ -1046,7 +1046,10 @@ namespace Ixmebex.ApplicationSettings
             string strSQLServerInstanceServiceName = "MSSQL$" + SQLServerInstance;
             System.ServiceProcess.ServiceController sc = new System.ServiceProcess.ServiceController(strSQLServerInstanceServiceName);
             eSvcStartupType svcStartType = GetServiceStartupType( strSQLServerInstanceServiceName );
-            if (sc.Status.Equals(System.ServiceProcess.ServiceControllerStatus.Running))
+            bool bRunning;
+            using (sc)
+            { bRunning = sc.Status.Equals(System.ServiceProcess.ServiceControllerStatus.Running); }
+            if (bRunning)
             {
               strInstanceName = SQLServerInstance;
               break;
@@ -1099,6 +1102,7 @@ namespace Ixmebex.ApplicationSettings
         if (null != pSvcKey)
         {
           nStartupType = Convert.ToInt32(pSvcKey.GetValue("Start", -1));
+          pSvcKey.Close();
         }
         // Validate
         if (-1 == nStartupType)

@@ -336,12 +336,14 @@ namespace Ixmebex.Time
 				m_LastPCSystemTimeUpdate = nNow;
 			}
 
-			// A fresh result set and expected count are installed before any request goes out.
-			// This way, responses are counted only against this round.
+			// A fresh result set and expected count are installed before any request goes out,
+			// and a signal left by replies after the last round's wait is cleared. This way,
+			// responses are counted only against this round.
 			using (var writeLock = m_TimeOffsetsTempLock.EnterWrite( 33000 ))
 			{
 				m_TimeOffsetResultsTemp = new Dictionary<long, TimeOffsetResult>();
 				m_OffsetsWaitCount = m_timeOriginators.Count;
+				m_AllTimeOffsetsReceived.Reset();
 			}
 
 			if (m_timeOriginators.Count > 0)		// USBLs or NSHs active, they will send us TOA info

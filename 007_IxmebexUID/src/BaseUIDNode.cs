@@ -853,8 +853,8 @@ namespace Ixmebex.UID
                         result.Add(Root);
                     }
 
-                    // A name match on the root still searches all of its children, unlike the
-                    // helper below.
+                    // A name match on the root still searches all of its children, as the helper
+                    // below does for every node.
                     List<BaseUIDNode> found = FindNodesByName(Root.ChildUIDNodesInternal, name);
 
                     result.AddRange(found);
@@ -873,9 +873,8 @@ namespace Ixmebex.UID
         /// <returns></returns>
         public List<BaseUIDNode> FindNodesByName(List<BaseUIDNode> nodeCollection, string name)
         {
-            // Below the root, a matching node's descendants are not searched, so only the topmost
-            // match on each branch is returned. Example: Root > A named x > B named x returns only
-            // A.
+            // A matching node's descendants are searched too. Example: Root > A named x > B named
+            // x returns A and B.
             List<BaseUIDNode> result = new List<BaseUIDNode>();
             using (TreeLock.EnterRead())
             {
@@ -887,11 +886,8 @@ namespace Ixmebex.UID
                     {
                         result.Add(childUIDNode);
                     }
-                    else
-                    {
-                        List<BaseUIDNode> found = FindNodesByName(childUIDNode.ChildUIDNodesInternal, name);
-                        result.AddRange(found);
-                    }
+                    List<BaseUIDNode> found = FindNodesByName(childUIDNode.ChildUIDNodesInternal, name);
+                    result.AddRange(found);
                 }
             }
 
@@ -936,8 +932,7 @@ namespace Ixmebex.UID
         /// <returns></returns>
         public List<BaseUIDNode> FindNodesByType(List<BaseUIDNode> nodeCollection, Type type)
         {
-            // Stops at the first match on each branch, as the name search does, and compares exact
-            // types.
+            // Searches below each match too, as the name search does, and compares exact types.
             List<BaseUIDNode> result = new List<BaseUIDNode>();
             using (TreeLock.EnterRead())
             {
@@ -949,11 +944,8 @@ namespace Ixmebex.UID
                     {
                         result.Add(childUIDNode);
                     }
-                    else
-                    {
-                        List<BaseUIDNode> found = FindNodesByType(childUIDNode.ChildUIDNodesInternal, type);
-                        result.AddRange(found);
-                    }
+                    List<BaseUIDNode> found = FindNodesByType(childUIDNode.ChildUIDNodesInternal, type);
+                    result.AddRange(found);
                 }
             }
 
@@ -1001,7 +993,7 @@ namespace Ixmebex.UID
         /// <returns></returns>
         public List<BaseUIDNode> FindNodesByTreeUIDType(List<BaseUIDNode> nodeCollection, Type type)
         {
-            // Stops at the first match on each branch. A node with a null TreeNodeUID throws here.
+            // Searches below each match too. A node with a null TreeNodeUID throws here.
             List<BaseUIDNode> result = new List<BaseUIDNode>();
             using (TreeLock.EnterRead())
             {
@@ -1013,11 +1005,8 @@ namespace Ixmebex.UID
                     {
                         result.Add(childUIDNode);
                     }
-                    else
-                    {
-                        List<BaseUIDNode> found = FindNodesByTreeUIDType(childUIDNode.ChildUIDNodesInternal, type);
-                        result.AddRange(found);
-                    }
+                    List<BaseUIDNode> found = FindNodesByTreeUIDType(childUIDNode.ChildUIDNodesInternal, type);
+                    result.AddRange(found);
                 }
             }
 
@@ -1130,9 +1119,8 @@ namespace Ixmebex.UID
         public void MergeSubTree(BaseUIDTree subTree)
         {
             // subTree must not be null. With no root here, the sub-tree's root object becomes this
-            // Root, shared rather than copied, and the map is not updated, so its nodes stay
-            // unknown to UIDExists and to later merges. With a root here, subTree must also have a
-            // root, or the expand-state copy throws.
+            // Root, shared rather than copied, and its nodes enter the map. With a root here,
+            // subTree must also have a root, or the expand-state copy throws.
             using (TreeLock.EnterWrite(33000))
             {
                 // Implication: Since a new node is being added at this stage, no grand-children
@@ -1142,6 +1130,8 @@ namespace Ixmebex.UID
                     // Even if the new tree exists already in some form, we want to
                     // use the new node
                     Root = subTree.Root;
+                    if (Root != null)
+                    { ForEachInSubTree(Root, null, (n, p) => ChildParentNodeDictionary[n] = p); }
                 }
                 else
                 {
@@ -1170,7 +1160,7 @@ namespace Ixmebex.UID
                             // For a match, indexing the map with child finds the old node's entry,
                             // because keys compare by TreeNodeUID. The old node and all its
                             // children are replaced by the new node together with the new node's
-                            // own children.
+                            // own children, in the tree and in the map.
                             if (oldNode != null)
                             {
                                 // Here we've found a node that is very different but indeed exists
@@ -1194,6 +1184,8 @@ namespace Ixmebex.UID
 
                                 // update the substituted in node to know its parentage
                                 child.ParentTreeNodeUID = parent.TreeNodeUID;
+                                ForEachInSubTree(oldNode, null, (n, p) => ChildParentNodeDictionary.Remove(n));
+                                ForEachInSubTree(child, parent, (n, p) => ChildParentNodeDictionary[n] = p);
                             }
                             else
                             {
@@ -1211,10 +1203,10 @@ namespace Ixmebex.UID
                                 if (Root != null)
                                 {
                                     // An unmatched node is appended under the root with its
-                                    // ParentTreeNodeUID unchanged and no map entry. A later merge
-                                    // with the same UID will therefore append it again instead of
-                                    // replacing it.
+                                    // ParentTreeNodeUID unchanged. It and its children enter the
+                                    // map, so a later merge with the same UID replaces it.
                                     Root.ChildUIDNodesInternal.Add(child);
+                                    ForEachInSubTree(child, Root, (n, p) => ChildParentNodeDictionary[n] = p);
                                 }
                                 else
                                 {

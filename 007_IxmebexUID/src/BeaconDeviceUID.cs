@@ -82,9 +82,9 @@ namespace Ixmebex.UID
 		/// <returns>A list of the types derived from BeaconUID</returns>
 		public static List<Type> GetDerivedTypes()
 		{
-			// This returns a one-element list. VirtualBeaconDeviceUID derives from this class but
-			// does not appear in the list.
-			return new List<Type>() { typeof(BeaconDeviceUID) };
+			// VirtualBeaconDeviceUID is named by its type: it declares no GetDerivedTypes, so
+			// calling it would come back here.
+			return new List<Type>() { typeof(BeaconDeviceUID), typeof(VirtualBeaconDeviceUID) };
 		}
 	}
 

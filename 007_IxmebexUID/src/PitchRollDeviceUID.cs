@@ -84,8 +84,9 @@ namespace Ixmebex.UID
 		/// <returns>A list of the types derived from PitchRollUID</returns>
 		public static List<Type> GetDerivedTypes()
 		{
-			// ScoutAHRSDeviceUID derives from this class, but only this type is listed here.
-			return new List<Type>() { typeof(PitchRollDeviceUID) };
+			List<Type> types = new List<Type>() { typeof(PitchRollDeviceUID) };
+			types.AddRange(ScoutAHRSDeviceUID.GetDerivedTypes());
+			return types;
 		}
 	}
 

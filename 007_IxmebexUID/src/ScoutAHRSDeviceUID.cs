@@ -73,8 +73,7 @@ namespace Ixmebex.UID
 		/// <returns>A list of the types derived from ScoutAHRSUID</returns>
 		public static List<Type> GetDerivedTypes()
 		{
-			// This list holds only this type, with no parent. The base class list does not name
-			// this type.
+			// This list holds only this type, with no parent. PitchRollDeviceUID's list adds it.
 			return new List<Type>() { typeof(ScoutAHRSDeviceUID) };
 		}
 	}

@@ -50,6 +50,14 @@ namespace Generate2.Tests
             Assert.Contains(typeof(USVReferenceFrameUID), BaseUID.GetDerivedTypes());
         }
 
+        // Every device UID class, subclasses of subclasses too, is in the device category's list.
+        [Fact]
+        public void DeviceDerivedTypes_ListEveryDeviceUIDClass()
+        {
+            List<Type> devices = DeviceUID.GetDerivedTypes();
+            Assert.Empty(typeof(DeviceUID).Assembly.GetTypes().Where(t => typeof(DeviceUID).IsAssignableFrom(t)).Except(devices));
+        }
+
         // The UID tree.
         [Fact]
         public void Tree_AddFindSortCloakMergeRemove()
@@ -81,6 +89,35 @@ namespace Generate2.Tests
 
             Assert.True(tree.RemoveNode(B));
             Assert.Equal(new[] { "a2", "c" }, tree.Root.ChildUIDNodes.Select(n => n.Name));
+        }
+
+        [Fact]
+        public void FindNodes_ReturnMatchesBelowAMatch()
+        {
+            BaseUIDTree tree = Tree(typeof(BaseUIDNode), typeof(BaseUIDNode));
+            tree.AddNode(typeof(BaseUIDNode), C, A, "a");
+            Assert.Equal(new BaseUID[] { R, A, C }, tree.FindNodesByTreeUIDType(typeof(DeviceUID)).Select(n => n.TreeNodeUID));
+            Assert.Equal(new BaseUID[] { A, C }, tree.FindNodesByName("a").Select(n => n.TreeNodeUID));
+            Assert.Equal(3, tree.FindNodesByType(typeof(BaseUIDNode)).Count);
+        }
+
+        // A second merge of the same sub-tree replaces its nodes again, into a tree with or
+        // without a root; a child the merge dropped can be added again.
+        [Fact]
+        public void MergeSubTree_Twice_ReplacesInsteadOfAppending()
+        {
+            BaseUIDTree sub = Tree(typeof(BaseUIDNode), typeof(BaseUIDNode));
+            sub.AddNode(typeof(BaseUIDNode), C, R, "c");
+            BaseUIDTree tree = Tree(typeof(BaseUIDNode), typeof(BaseUIDNode));
+            tree.AddNode(typeof(BaseUIDNode), A1, A, "a1");
+            BaseUIDTree empty = new BaseUIDTree();
+            foreach (BaseUIDTree t in new[] { tree, empty })
+            {
+                t.MergeSubTree(sub);
+                t.MergeSubTree(sub);
+                Assert.Equal(new[] { "a", "c" }, t.Root.ChildUIDNodes.Select(n => n.Name));
+            }
+            Assert.NotNull(tree.AddNode(typeof(BaseUIDNode), A1, A, "a1"));
         }
 
         [Fact]
