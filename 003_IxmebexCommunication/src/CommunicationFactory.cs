@@ -73,8 +73,9 @@ namespace Ixmebex.Communication
             if (iExternalCommsDevice != null)
             {
                 // The Lodestar controller is looked up by the UID recorded when it was added
-                // through AddController with ControllerType.LodestarController.
-                LodestarController lc = m_CommunicationControllers[m_LodestarCommsUID] as LodestarController;
+                // through AddController with ControllerType.LodestarController; without one,
+                // nothing is done.
+                LodestarController lc = m_LodestarCommsUID == null ? null : m_CommunicationControllers[m_LodestarCommsUID] as LodestarController;
                 if (lc != null)
                 {
                     lc.AddLodestarComms(iExternalCommsDevice);
@@ -85,7 +86,7 @@ namespace Ixmebex.Communication
         {
             if (iExternalCommsDevice != null)
             {
-                LodestarController lc = m_CommunicationControllers[m_LodestarCommsUID] as LodestarController;
+                LodestarController lc = m_LodestarCommsUID == null ? null : m_CommunicationControllers[m_LodestarCommsUID] as LodestarController;
                 if (lc != null)
                 {
                     lc.RemoveLodestarComms(iExternalCommsDevice);
@@ -94,7 +95,7 @@ namespace Ixmebex.Communication
         }
         public void ClearLodestarPassthroughCommunications()
         {
-            LodestarController lc = m_CommunicationControllers[m_LodestarCommsUID] as LodestarController;
+            LodestarController lc = m_LodestarCommsUID == null ? null : m_CommunicationControllers[m_LodestarCommsUID] as LodestarController;
             if (lc != null)
             {
                 lc.ClearLodestarController();

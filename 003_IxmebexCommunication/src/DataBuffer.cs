@@ -28,14 +28,17 @@ namespace Ixmebex.Communication
         }
 
         /// <summary>
-        /// Deep-copies the bytes so the two buffers never share an array; the aborted flag is not
-        /// carried over and stays false.
+        /// Deep-copies the bytes so the two buffers never share an array (a copy of a buffer with
+        /// no data has none either); the aborted flag is not carried over and stays false.
         /// </summary>
         public DataBuffer(DataBuffer copy)
         {
-            m_Data = new byte[copy.m_Data.Length];
-            Buffer.BlockCopy(copy.m_Data, 0, m_Data, 0, copy.m_Data.Length);
-            m_DataSize = m_Data.Length;
+            if (copy.m_Data != null)
+            {
+                m_Data = new byte[copy.m_Data.Length];
+                Buffer.BlockCopy(copy.m_Data, 0, m_Data, 0, copy.m_Data.Length);
+                m_DataSize = m_Data.Length;
+            }
             m_dCharTime = copy.m_dCharTime;
             m_dTimestamp = copy.m_dTimestamp;
         }
@@ -63,20 +66,19 @@ namespace Ixmebex.Communication
             {
                 m_Data = new byte[sData.Length];
                 m_Data = enc.GetBytes(sData);
-                // Size is taken from the character count, not the encoded byte count, so
-                // multi-byte characters make it smaller than the array.
-                m_DataSize = sData.Length;
+                m_DataSize = m_Data.Length;
                 m_dTimestamp = dTimeStamp;
                 m_dCharTime = dCharTime;
             }
         }
 
         /// <summary>
-        /// Replaces the array but leaves the stored size as it was.
+        /// Replaces the array; the stored size becomes its length.
         /// </summary>
         public void SetData(byte[] Data)
         {
             m_Data = Data;
+            m_DataSize = Data != null ? Data.Length : 0;
         }
 
         public byte[] GetDataAsArray()
@@ -125,8 +127,8 @@ namespace Ixmebex.Communication
                 if (m_Data != null)
                 {
                     sb.AppendFormat("Time : {0:F3} Data : {1}", m_dTimestamp, enc.GetString(m_Data));
-                    sb.Remove(13, 0);
-                    sb.Remove(10, 0);
+                    sb.Replace("\r", string.Empty);
+                    sb.Replace("\n", string.Empty);
 
                 }
             return sb.ToString();

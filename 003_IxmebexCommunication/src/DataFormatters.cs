@@ -217,9 +217,12 @@ namespace Ixmebex.Communication
                                 if (m_bFoundStart)
                                 {
                                     m_bFoundStart = false;
-                                    // An empty frame (DLE STX DLE ETX) would index an empty list
-                                    // here.
-                                    m_DataByteBuilder[0].TimeStamp = m_StartTime;
+                                    // An empty frame (DLE STX DLE ETX) has no byte to carry the
+                                    // time and is passed on empty.
+                                    if (m_DataByteBuilder.Count > 0)
+                                    {
+                                        m_DataByteBuilder[0].TimeStamp = m_StartTime;
+                                    }
                                     DBProtos.Add(m_DataByteBuilder.ToArray());
                                     m_DataByteBuilder.Clear();
                                 }

@@ -35,7 +35,7 @@ namespace Ixmebex.Communication
 
 		public static Regex s__UDPAddressParser = new Regex(@"UDP//(?<TransmitMode>(\w*))-(?<DestinationIPAddress>(\d*.\d*.\d*.\d*)):(?<TransmitPort>(\d*));(?<ReceiveMode>(\w*))-(?<SourceIPAddress>(\d*.\d*.\d*.\d*)):(?<ReceivePort>(\d*))(;(?<PortNumber>NSH\\\w{2}))?", s__RegexOptions);
 		public static Regex s__NetAddressParser = new Regex(@"NetAddress:(?<Address>(.*))", s__RegexOptions);
-		private static RegexOptions s__RegexOptions = RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant;
+		private const RegexOptions s__RegexOptions = RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.IgnorePatternWhitespace | RegexOptions.CultureInvariant;
 
         
 

@@ -82,7 +82,7 @@ namespace Ixmebex.Communication
 
 				if (n32_Index > 0)
 				{
-					m_LodestarCommsList.Insert(n32_Index, iLodestarComms);
+					m_LodestarCommsList[n32_Index] = iLodestarComms;
 				}
 			}
 		}

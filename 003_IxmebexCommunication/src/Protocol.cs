@@ -8,12 +8,12 @@ namespace Ixmebex.Communication
     public static class  Protocol
     {
         /// <summary>
-        /// A null type gives an empty string. Otherwise the type's ToString() text is used as the
-        /// lookup key.
+        /// A null type gives an empty string. Otherwise the type's name, without its namespace, is
+        /// used as the lookup key.
         /// </summary>
         public static string GetProtocolFromDeviceType(Type deviceType, bool bIsRanger2Mini, bool bPortAllocationPrimary = true)
         {
-            return deviceType != null ? GetProtocolFromDeviceType(deviceType.ToString(), bIsRanger2Mini, bPortAllocationPrimary) : string.Empty;
+            return deviceType != null ? GetProtocolFromDeviceType(deviceType.Name, bIsRanger2Mini, bPortAllocationPrimary) : string.Empty;
         }
 
         /// <summary>

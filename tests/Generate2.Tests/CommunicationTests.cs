@@ -178,6 +178,16 @@ namespace Generate2.Tests
             }
         }
 
+        [Fact]
+        public void HubEntryWithoutAnAddressKeepsTheDefaultAddress()
+        {
+            var hub = new NavigationSensorHub(null, new NoTime(), (o, e) => { }, false);
+            XmlElement entry = new XmlDocument().CreateElement("Ixmebex.NSH.NavigationSensorHub");
+            entry.SetAttribute("MgmtPort", "4000");
+            hub.Load(entry);
+            Assert.Equal("NSH 192.168.179.1", hub.ToString());
+        }
+
         [Theory]
         [InlineData("Unicast", "127.0.0.1")]
         [InlineData("Multicast", "239.7.7.7")]
@@ -263,6 +273,14 @@ namespace Generate2.Tests
         }
 
         [Fact]
+        public void ByteStuffingPassesOnAnEmptyFrameAndTheFrameAfterIt()
+        {
+            byte[] rx = { 0x10, 0x02, 0x10, 0x03, 0x10, 0x02, 0x41, 0x10, 0x03 };
+            List<DataByte[]> frames = new DataFormatters().UnByteStuffEx(rx.Select(b => new DataByte(b, InstrumentTime.MinValue)).ToArray());
+            Assert.Equal(new[] { "", "A" }, frames.Select(DataFormatters.GetStringFromDataByteArray));
+        }
+
+        [Fact]
         public void NmeaChecksumIsBuiltAndChecked()
         {
             string sBody = "$GPGLL,5130.00,N,00007.00,W,120000,A";
@@ -281,6 +299,20 @@ namespace Generate2.Tests
             List<DataPacket> cut = packet.GetDataPacketFromBytes(bytes("A\r\nB\r\nC"), crlf);
             Assert.Equal(new[] { "A\r\n", "B\r\n" }, cut.Select(p => Encoding.ASCII.GetString(p.GetBytes())));
             Assert.Equal("C\r\n", Encoding.ASCII.GetString(packet.GetDataPacketFromBytes(bytes("\r\n"), crlf).Single().GetBytes()));
+        }
+
+        [Fact]
+        public void DataBufferCopiesABufferWithoutData()
+        {
+            Assert.Empty(new DataBuffer(new DataBuffer(true)).GetDataAsList());
+        }
+
+        [Fact]
+        public void DataBufferListsTheBytesOfAShorterArraySetLater()
+        {
+            var buffer = new DataBuffer(new byte[] { 1, 2, 3 }, InstrumentTime.MinValue, 0, 0);
+            buffer.SetData(new byte[] { 4 });
+            Assert.Equal(new byte[] { 4 }, buffer.GetDataAsList());
         }
 
         [Theory]
@@ -354,6 +386,14 @@ namespace Generate2.Tests
             Assert.Equal(sProtocol, Protocol.GetProtocolFromDeviceType(sType, bMini, bPrimary));
         }
 
+        class ScoutAHRS { }
+
+        [Fact]
+        public void ProtocolLabelFollowsTheDeviceClassName()
+        {
+            Assert.Equal("$PRDID", Protocol.GetProtocolFromDeviceType(typeof(ScoutAHRS), true));
+        }
+
         [Fact]
         public void LodestarPassThroughAddsGetsRemovesAndClears()
         {
@@ -373,6 +413,29 @@ namespace Generate2.Tests
             Assert.True(second.Closed);
             Assert.False(first.Closed);
             Assert.Empty(lodestar.GetAvailablePorts());
+        }
+
+        [Fact]
+        public void LodestarDeviceAddedAgainIsListedOnce()
+        {
+            var lodestar = new LodestarController();
+            var first = new NamedDevice("Lodestar A");
+            var second = new NamedDevice("Lodestar B");
+            lodestar.AddLodestarComms(first);
+            lodestar.AddLodestarComms(second);
+            lodestar.AddLodestarComms(second);
+            Assert.Equal(new[] { "Lodestar A", "Lodestar B" }, lodestar.GetAvailablePorts());
+        }
+
+        [Fact]
+        public void LodestarPassThroughWithoutAControllerDoesNothing()
+        {
+            var factory = new CommunicationFactory(new NoTime(), false);
+            var device = new NamedDevice("Lodestar A");
+            factory.AddLodestarpassThroughCommunications(device);
+            factory.RemoveLodestarPassthroughCommunications(device);
+            factory.ClearLodestarPassthroughCommunications();
+            Assert.False(device.Closed);
         }
     }
 

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using Ixmebex.Communication;
@@ -174,6 +175,25 @@ namespace Generate2.Tests
             }
             Assert.True(upload((ushort)(nSum + 1)));
             Until(() => Printed("Load refused"));
+        }
+
+        [Fact]
+        public void AReplyWhoseDecodingThrowsIsNotDecodedAgainWithTheNext()
+        {
+            // Handed to the reply handler as the hub link hands them over; the link logs what the handler throws.
+            MethodInfo handler = typeof(NavigationSensorHub).GetMethod("ReceivedNCUReply", BindingFlags.NonPublic | BindingFlags.Instance);
+            foreach (string sReply in new[] { " Active connections\r\n>", "3 Active connections\r\n>" })
+            {
+                var packet = new DataPacket(sReply.Select(c => new DataByte((byte)c, InstrumentTime.MinValue)).ToList());
+                try
+                {
+                    handler.Invoke(m_Nsh, new object[] { null, new ReceivedDataEventArgs(packet) });
+                }
+                catch (TargetInvocationException)
+                {
+                }
+            }
+            Assert.Equal(3, m_Nsh.GetActiveConnections());
         }
 
         private void Connect()

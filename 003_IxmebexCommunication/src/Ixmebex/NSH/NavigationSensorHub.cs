@@ -57,7 +57,7 @@ namespace Ixmebex.NSH
         private static Regex m_SyncOffsetRegEx = new Regex(@"(sync\soffset\sis\s)(?<Offset>(-?\d*))ms",
             RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnorePatternWhitespace);
 
-        public static List<NCUPortDescriptor> m_NCUPortList = new List<NCUPortDescriptor>();
+        public List<NCUPortDescriptor> m_NCUPortList = new List<NCUPortDescriptor>();
 
         private string m_Buffer = "";
         private InstrumentTime m_FirstByteTime = InstrumentTime.MinValue;
@@ -732,9 +732,11 @@ namespace Ixmebex.NSH
                         // has the reply completed
                         if (m_Buffer.EndsWith(">"))
                         {
-                            // decode the message and reset the string
-                            DecodeNCUReply(m_Buffer, m_FirstByteTime);
+                            // reset the string and decode the message, so a reply whose
+                            // decoding throws is not decoded again with the next one
+                            string sReply = m_Buffer;
                             m_Buffer = "";
+                            DecodeNCUReply(sReply, m_FirstByteTime);
                         }
                     }
                 }
@@ -2094,11 +2096,9 @@ namespace Ixmebex.NSH
 
                     string utcPos = match.Groups["UTCPosition"].Value;
 
-                    int trigSlot = -1;
-                    Int32.TryParse(match.Groups["TriggerSlot"].Value, out trigSlot);
+                    int trigSlot = Int32.TryParse(match.Groups["TriggerSlot"].Value, out trigSlot) ? trigSlot : -1;
 
-                    int baudrate = 9600;
-                    Int32.TryParse(match.Groups["Baudrate"].Value, out baudrate);
+                    int baudrate = Int32.TryParse(match.Groups["Baudrate"].Value, out baudrate) ? baudrate : 9600;
 
                     NCUPortDescriptor npd = new NCUPortDescriptor(portName, dataPort, controlPort, portType, utcPos, trigSlot, baudrate);
                     npdList.Add(npd);
@@ -2149,11 +2149,9 @@ namespace Ixmebex.NSH
 
                     string utcPos = match.Groups["UTCPosition"].Value;
 
-                    int trigSlot = -1;
-                    Int32.TryParse(match.Groups["TriggerSlot"].Value, out trigSlot);
+                    int trigSlot = Int32.TryParse(match.Groups["TriggerSlot"].Value, out trigSlot) ? trigSlot : -1;
 
-                    int baudrate = 9600;
-                    Int32.TryParse(match.Groups["Baudrate"].Value, out baudrate);
+                    int baudrate = Int32.TryParse(match.Groups["Baudrate"].Value, out baudrate) ? baudrate : 9600;
 
                     NCUPortDescriptor npd = new NCUPortDescriptor(portName, dataPort, controlPort, portType, utcPos, trigSlot, baudrate);
                     npdList.Add(npd);
@@ -2360,9 +2358,11 @@ namespace Ixmebex.NSH
             IPAddress.TryParse(XMLHelper.LoadAttribute(e, "NetMask", "Unknown"), out m_NetMaskIPAddress);
             m_ManagementPort = XMLHelper.LoadAttribute(e, "MgmtPort", -1);
             // Connects only when both a valid address and a saved port are present. A missing port
-            // loads as -1.
-            if (IPAddress.TryParse(XMLHelper.LoadAttribute(e, "IPAddress", "Unknown"), out m_IPAddress))
+            // loads as -1; a missing or invalid address keeps the current one.
+            IPAddress address;
+            if (IPAddress.TryParse(XMLHelper.LoadAttribute(e, "IPAddress", "Unknown"), out address))
             {
+                m_IPAddress = address;
                 if (m_ManagementPort != -1)
                 {
                     Connect(m_IPAddress, m_ManagementPort);
