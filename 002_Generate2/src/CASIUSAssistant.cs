@@ -58,18 +58,22 @@ namespace Generate2
 
         private void ApplyButton_Click(object sender, EventArgs e)
         {
-            // Recheck values
-            if (!double.TryParse(RadiusTextBox.Text, out m_dRadius))
+            // Recheck values. Both are parsed before either is kept, so a refused entry leaves
+            // the applied radius and angle in place.
+            double dRadius, dAngularOffset;
+            if (!double.TryParse(RadiusTextBox.Text, out dRadius))
             {
                 MessageBox.Show("Invalid value for Radius", "Error");
                 return;
             }
 
-            if (!double.TryParse(AngularOffsetTextBox.Text, out m_dAngularOffset))
+            if (!double.TryParse(AngularOffsetTextBox.Text, out dAngularOffset))
             {
                 MessageBox.Show("Invalid value for Angular Offset", "Error");
                 return;
             }
+            m_dRadius = dRadius;
+            m_dAngularOffset = dAngularOffset;
             
             m_sim.CASIUSRadius = m_dRadius;
             m_sim.CASIUSOffsetAngle = m_dAngularOffset;
@@ -225,10 +229,6 @@ namespace Generate2
 
         private void CASIUSAssistant_FormClosing(object sender, FormClosingEventArgs e)
         {
-            d_InternalX = 0;
-            d_InternalY = 0;
-            d_InternalHeading = 0;
-
             // Cancel only on user closing
             if (e.CloseReason == CloseReason.UserClosing)
             {

@@ -61,7 +61,7 @@ namespace Generate2
         /// <param name="t">The current time</param>
         /// <param name="dCurrentValue">The generated value</param>
         /// <param name="dOffsetScale">The offset scale factor</param>
-        /// <param name="dCurrentVelocity">The velocity of the generated curve</param>
+        /// <param name="dCurrentVelocity">The velocity of the generated curve, per second</param>
         /// <param name="bUseCMG">True when the course-made-good mode is selected</param>
         public void GetValue(DateTime t,
             out double dCurrentValue,
@@ -103,12 +103,14 @@ namespace Generate2
                 // 1250 the phase is 0.25 × 2π, so the value is centre + peak.
                 double d = (t - m_t0).TotalMilliseconds;
 
+                // The velocity is the derivative per second: 2π × 1000 / cycle time (ms) times the
+                // cosine.
                 dCurrentValue = dCentre + dPeak * Math.Sin(d / dCycleTime * 2.0 * Math.PI);
-                dCurrentVelocity = dPeak * Math.Cos(d / dCycleTime * 2.0 * Math.PI);
+                dCurrentVelocity = dPeak * 2000.0 * Math.PI / dCycleTime * Math.Cos(d / dCycleTime * 2.0 * Math.PI);
 
                 // second sine wave
                 dCurrentValue += dPeakVariation * Math.Sin(d / dVariationTime * 2.0 * Math.PI);
-                dCurrentVelocity += dPeakVariation * Math.Cos(d / dVariationTime * 2.0 * Math.PI);
+                dCurrentVelocity += dPeakVariation * 2000.0 * Math.PI / dVariationTime * Math.Cos(d / dVariationTime * 2.0 * Math.PI);
             }
             else if (CMGradio.Checked)
             {

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml;
 using System.IO;
+using System.Linq;
 
 namespace Generate2
 {
@@ -264,26 +265,31 @@ namespace Generate2
 
         private void Import(XmlElement element, XmlDocument document)
         {
-            // IsLoading stays true while every section is imported and is cleared only after the
-            // last child has been handled.
+            // IsLoading stays true while every section is imported and is cleared after the last
+            // child has been handled, or after a section failed.
             m_sim.IsLoading = true;
 
-            // Children are matched by element name, so these names must stay the same as the ones
-            // Save writes. Unknown elements are ignored, and sections are applied in the order
-            // they appear in the file.
-            foreach (XmlElement childElement in element.ChildNodes)
+            try
             {
-                if (childElement.Name.Equals("Outputs")) outputControl1.Import(childElement);
+                // Children are matched by element name, so these names must stay the same as the
+                // ones Save writes. Unknown elements and other nodes are ignored, and sections are
+                // applied in the order they appear in the file.
+                foreach (XmlElement childElement in element.ChildNodes.OfType<XmlElement>())
+                {
+                    if (childElement.Name.Equals("Outputs")) outputControl1.Import(childElement);
 
-                if (childElement.Name.Equals("LatLongSettings")) LatLongSettings.Import(childElement, document);
-                if (childElement.Name.Equals("DepthSettings")) DepthSettings.Import(childElement, document);
-                if (childElement.Name.Equals("PitchSettings")) PitchSettings.Import(childElement, document); 
-                if (childElement.Name.Equals("RollSettings")) RollSettings.Import(childElement, document);
-                if (childElement.Name.Equals("HeadingSettings")) HeadingSettings.Import(childElement, document);
-                if (childElement.Name.Equals("SimulationSettings")) m_sim.Import(childElement, document);
+                    if (childElement.Name.Equals("LatLongSettings")) LatLongSettings.Import(childElement, document);
+                    if (childElement.Name.Equals("DepthSettings")) DepthSettings.Import(childElement, document);
+                    if (childElement.Name.Equals("PitchSettings")) PitchSettings.Import(childElement, document); 
+                    if (childElement.Name.Equals("RollSettings")) RollSettings.Import(childElement, document);
+                    if (childElement.Name.Equals("HeadingSettings")) HeadingSettings.Import(childElement, document);
+                    if (childElement.Name.Equals("SimulationSettings")) m_sim.Import(childElement, document);
+                }
             }
-
-            m_sim.IsLoading = false;
+            finally
+            {
+                m_sim.IsLoading = false;
+            }
         }
 
         private void saveToolStripMenuItem_Click(object sender, EventArgs e)

@@ -83,9 +83,9 @@ namespace Generate2
             {
                 foreach (string item in m_AdaptorIP.Items)
                 {
-                    // This is a substring match, and the first item containing the saved address
-                    // wins. It can select an item even while the box is disabled.
-                    if (item.Contains(ipAdaptor))
+                    // Each item starts with its address and " - ", so only the saved address
+                    // itself matches. It can select an item even while the box is disabled.
+                    if (item.StartsWith(ipAdaptor + " - "))
                     {
                         m_AdaptorIP.SelectedItem = item;
                         break;

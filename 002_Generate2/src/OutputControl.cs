@@ -25,10 +25,10 @@ namespace Generate2
         private INavigationController m_nsh;
 
         /// <summary>
-        /// Keyed by row index, holding the Port combo index last accepted for that row. Re-picking
-        /// the same port then skips reopening the configuration dialog.
+        /// Keyed by row, holding the Port combo index last accepted for that row. Re-picking the
+        /// same port then skips reopening the configuration dialog.
         /// </summary>
-        private Dictionary<int, int> m_prevRowSelection = new Dictionary<int, int>();
+        private Dictionary<XPTable.Models.Row, int> m_prevRowSelection = new Dictionary<XPTable.Models.Row, int>();
 
         /// <summary>
         /// The display names double as lookup keys. The type editor maps the chosen text back to a
@@ -323,7 +323,7 @@ namespace Generate2
             XmlNodeList list = element.ChildNodes;
             int listRowIndex = 0;
 
-            foreach (XmlElement childElement in list)
+            foreach (XmlElement childElement in list.OfType<XmlElement>())
             {
                 if (childElement.Name.Equals("TelegramConfig"))
                 {
@@ -428,13 +428,12 @@ namespace Generate2
                             // Passes whether another row uses the same serial port, so Disconnect
                             // can tell if the port is still needed.
                             if (config.serialSettings != null)
-                                config.Disconnect(SerialPortUsedElsewhere(config.serialSettings.PortName));
+                                config.Disconnect(SerialPortUsedElsewhere(config.serialSettings.PortName, config));
                             else
                                 config.Disconnect(false);
                             row.Tag = null;
-                            // Resets the stored port selection for this index before the row goes
-                            // away.
-                            m_prevRowSelection[row.Index] = 0;
+                            // Forgets the stored port selection before the row goes away.
+                            m_prevRowSelection.Remove(row);
                             tableModel1.Rows.Remove(row);
                         }
                     }
@@ -518,7 +517,7 @@ namespace Generate2
             TelegramConfig config = row.Tag as TelegramConfig;
             // The same port as last time needs no reconfiguration, so the dialog is not shown
             // again.
-            if (e.Column == (int)eColumnHeadings.PORT && m_prevRowSelection.ContainsKey(row.Index) && m_prevRowSelection[row.Index] == coboEdit.SelectedIndex)
+            if (e.Column == (int)eColumnHeadings.PORT && m_prevRowSelection.ContainsKey(row) && m_prevRowSelection[row] == coboEdit.SelectedIndex)
             {
                 return;
             }
@@ -532,14 +531,14 @@ namespace Generate2
                         if (coboEdit.SelectedItem.ToString() == "None")
                         {
                             if (config.serialSettings != null)
-                                config.Disconnect(SerialPortUsedElsewhere(config.serialSettings.PortName));
+                                config.Disconnect(SerialPortUsedElsewhere(config.serialSettings.PortName, config));
                             config.RemovePort();
                         }
                         if (DisplayConfigurationPage(coboEdit.SelectedItem.ToString(), config))
                         {
                             // Remember the choice only once setup succeeded. A cancelled dialog
                             // cancels the edit, so the row is configured again next time.
-                            m_prevRowSelection[row.Index] = coboEdit.SelectedIndex;
+                            m_prevRowSelection[row] = coboEdit.SelectedIndex;
                             row.Cells[(int)eColumnHeadings.PORTSETTINGS].Text = config.Configuration();
                         }
                         else
@@ -581,16 +580,16 @@ namespace Generate2
         }
 
         /// <summary>
-        /// True if any row's config uses the named serial port. Rows without a config or without
-        /// serial settings never match.
+        /// True if any row's config other than config uses the named serial port. Rows without a
+        /// config or without serial settings never match.
         /// </summary>
-        private bool SerialPortUsedElsewhere(string serialPort)
+        private bool SerialPortUsedElsewhere(string serialPort, TelegramConfig config)
         {
             foreach (XPTable.Models.Row row in tableModel1.Rows)
             {
                 TelegramConfig tele = row.Tag as TelegramConfig;
 
-                if (tele?.serialSettings?.PortName == serialPort)
+                if (tele != config && tele?.serialSettings?.PortName == serialPort)
                     return true;
             }
 
@@ -664,6 +663,12 @@ namespace Generate2
             if( disposing && components != null )
             {
                 components.Dispose();
+            }
+            // The time message timer runs once the hub connects; it stops with the control.
+            if( disposing && m_nsh != null )
+            {
+                m_nsh.UnSubscribeTo_NavControllerConnected(NavControllerConnectedHandler);
+                m_mmTmsTimer.Dispose();
             }
             base.Dispose( disposing );
         }

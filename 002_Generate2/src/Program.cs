@@ -119,7 +119,7 @@ namespace Generate2
         /// </summary>
         public void Import(XmlElement element)
         {
-            PHOCTValidUTC = XMLHelper.LoadAttribute(element, "PHOCTValidUTC", false);
+            PHOCTValidUTC = XMLHelper.LoadAttribute(element, "PHOCTValidUTC", true);
             PRDIDNoHeading = XMLHelper.LoadAttribute(element, "PRDIDNoHeading", false);
             DVLTelegramFormat = XMLHelper.LoadEnumAttribute<DVLTelegramMode>(element, "DVLTelegramMode", DVLTelegramMode.Binary);
             DVLDataMode = XMLHelper.LoadEnumAttribute<DVLMode>(element, "DVLMode", DVLMode.BottomLock);
@@ -146,7 +146,7 @@ namespace Generate2
             CustomStringDelimiter = XMLHelper.LoadAttribute(element, "Delimiter", "<>");
             // Every child named "JavadSettings" is imported in order, so if there are several,
             // later ones are applied over earlier ones.
-            foreach (XmlElement subElement in element.ChildNodes)
+            foreach (XmlElement subElement in element.ChildNodes.OfType<XmlElement>())
             {
                 if (subElement.Name.Equals("JavadSettings"))
                 {

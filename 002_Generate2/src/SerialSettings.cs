@@ -124,8 +124,7 @@ namespace Generate2
         {
             // Save all the data.
             XMLHelper.SaveAttribute(ref document, ref element, "SerialName", this.PortName);
-            // IsTrigger is not written here even though the constructor reads it, so after a save
-            // and reload the trigger flag is false.
+            XMLHelper.SaveAttribute(ref document, ref element, "IsTrigger", m_bTrigger);
             XMLHelper.SaveEnumAttribute<eBaudRates>(ref document, ref element, "SerialBaud", this.BaudRate);
             XMLHelper.SaveEnumAttribute<ePortSettings>(ref document, ref element, "SerialSettings", this.Settings);
 

@@ -89,12 +89,15 @@ namespace Generate2
 
         private void Initialise()
         {
+            // A timer this replaces is stopped and released first.
+            m_mmTimer?.Dispose();
             m_mmTimer = new Multimedia.Timer();
             m_mmTimer.Mode = TimerMode.Periodic;
             // The period is in milliseconds and is truncated to an int. Example: 5 Hz gives 200 ms
-            // and 3 Hz gives 333 ms. A rate of zero would make this divide by zero, so callers
-            // must keep the rate above zero before calling this.
-            m_mmTimer.Period = (int)(1000 / m_dTelegramRate);
+            // and 3 Hz gives 333 ms. A rate of zero leaves the period unset; Connect then does not
+            // start the timer, and TelegramRate sets the period once the rate is given.
+            if (m_dTelegramRate > 0)
+                m_mmTimer.Period = (int)(1000 / m_dTelegramRate);
             m_mmTimer.Resolution = 1;
             m_mmTimer.Tick += new EventHandler(mmTimer_Tick);
         }
@@ -142,7 +145,7 @@ namespace Generate2
             if (success)
             {
                 // This replaces the timer with a new one built from the rate just parsed. The
-                // timer it replaces is not stopped here.
+                // timer it replaces is stopped by Initialise.
                 Initialise();
                 m_connectionSettings.Connected = Connect();
             }
@@ -159,7 +162,7 @@ namespace Generate2
             m_dAmplitudeJitter = XMLHelper.LoadAttribute(element, "AmplitudeJitter", 0.0);
             m_dLatency = XMLHelper.LoadAttribute(element, "Latency", 0.0);
 
-            foreach (XmlElement childElement in element.ChildNodes)
+            foreach (XmlElement childElement in element.ChildNodes.OfType<XmlElement>())
             {
                 if (childElement.Name.Equals("TelegramSettings"))
                 {
@@ -571,7 +574,8 @@ namespace Generate2
                 return false;
             }
 
-            if (success)
+            // A row whose rate is zero stays silent until TelegramRate gives it a rate.
+            if (success && m_dTelegramRate > 0)
                 m_mmTimer.Start();
 
             return success;

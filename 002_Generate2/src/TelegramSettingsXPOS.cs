@@ -134,8 +134,9 @@ namespace Generate2
             m_graphics.SmoothingMode = SmoothingMode.AntiAlias;
             try
             {
-                float xposMajor = float.Parse(txtbxXPOSMajor.Text);
-                float xposMinor = float.Parse(txtbxXPOSMinor.Text);
+                // Parsed as btnOK_Click parses them; a value too large for a float becomes infinity.
+                float xposMajor = (float)double.Parse(txtbxXPOSMajor.Text);
+                float xposMinor = (float)double.Parse(txtbxXPOSMinor.Text);
 
                 // The previous drawing stays in place; btnOK_Click checks this red colour.
                 if (xposMinor > xposMajor)
@@ -154,6 +155,12 @@ namespace Generate2
 
                 xposMajor = xposMajor * scale;
                 xposMinor = xposMinor * scale;
+                // A zero or infinite major leaves sizes of NaN, which GDI+ cannot draw.
+                if (float.IsNaN(xposMajor))
+                {
+                    m_graphics.Clear(BackColor);
+                    return;
+                }
                 float xposDir = float.Parse(txtbxXPOSDir.Text);
                 m_graphics.TranslateTransform(panel1.Left + (panel1.Width / 2), panel1.Top + (panel1.Height / 2));
                 // Positive GDI+ angles turn clockwise on screen, so the negation turns the major
@@ -166,9 +173,15 @@ namespace Generate2
                 m_graphics.DrawLine(penThick, xposMajor / 2f, 0, -(xposMajor / 2f), 0);
                 m_graphics.DrawLine(penThin, 0, xposMinor / 2f, 0, -(xposMinor / 2f));
             }
-            catch (FormatException)
+            // A number too large for a double clears the drawing as text that is no number does;
+            // btnOK_Click refuses both.
+            catch (Exception ex) when (ex is FormatException || ex is OverflowException)
             {
                 m_graphics.Clear(BackColor);
+            }
+            finally
+            {
+                m_graphics.Dispose();
             }
         }
 

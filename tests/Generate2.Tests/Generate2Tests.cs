@@ -91,11 +91,18 @@ namespace Generate2.Tests
         }
 
         /// <summary>Chooses a port type in a row's Port cell; act answers the dialog it opens.</summary>
-        static void PickPort(App app, string port, Action<Form> act)
+        static void PickPort(App app, string port, Action<Form> act, int row = 0)
         {
             When(f => f.Modal, act);
-            ((ComboBoxCellEditor)ClickCell(app.Table, 0, 2).Editor).SelectedItem = port;
+            ((ComboBoxCellEditor)ClickCell(app.Table, row, 2).Editor).SelectedItem = port;
             Call(app.Table, "EndEditing");
+        }
+
+        /// <summary>Removes a row by choosing "none" as its type.</summary>
+        static void RemoveRow(App app, int row)
+        {
+            When(f => f is TelegramTypeSelection, f => { F<ListBox>(f, "lbTelegramTypes").SelectedIndex = 0; Click(f, "btnOK"); });
+            ClickCell(app.Table, row, 0);
         }
 
         /// <summary>Pitch, roll, heading, depth (each with its offset scale), lat, long, east and north velocity, depth velocity, convergence, CMG, speed.</summary>
@@ -407,6 +414,62 @@ namespace Generate2.Tests
             }
             listener.Stop();
         }
+
+        [Fact]
+        public void RemovingASerialRowReleasesItsPort()
+        {
+            using (new Socat(60, 61))
+            using (App app = new App(Temp("<Outputs><TelegramConfig Type=\"HEHDT\" SerialName=\"/dev/ttyS60\" /></Outputs>")))
+            {
+                CommunicationFactory factory = F<CommunicationFactory>(F<OutputControl>(app.Form, "outputControl1"), "m_communication");
+                Assert.Single(factory.GetCommunicationDevices());
+                RemoveRow(app, 0);
+                Assert.Empty(factory.GetCommunicationDevices());
+            }
+        }
+
+        [Fact]
+        public void ARowMovedUpByARemovalStillOpensItsPortDialog()
+        {
+            string row = "<TelegramConfig Type=\"HEHDT\" PortType=\"None\" />";
+            using (App app = new App(Temp("<Outputs>" + row + row + row + "</Outputs>")))
+            {
+                PickPort(app, "UDP", f => Click(f, "OKButton"), 1);
+                RemoveRow(app, 0);
+                // The third row is now where the second was.
+                PickPort(app, "UDP", f => Click(f, "OKButton"), 1);
+                Assert.Equal("UDP", app.Config(1).GetPort());
+            }
+        }
+
+        [Fact]
+        public void ATriggerPortIsStillATriggerOnceSavedAndReloaded()
+        {
+            string gen = Temp("<Outputs><TelegramConfig Type=\"PPS\" PortType=\"None\" /></Outputs>");
+            using (App app = new App(gen))
+            {
+                F<CommunicationFactory>(F<OutputControl>(app.Form, "outputControl1"), "m_communication").AddController(new Port(), new DeviceUID());
+                Assert.True(app.Config(0).CreatePort(new SerialSettings("PORT", true, eBaudRates.BAUD9600, ePortSettings.N_8_1)));
+                Call(app.Form, "Save", gen);
+                Call(app.Form, "LoadFromFile", gen);
+                Assert.Equal("PORT Trigger", app.Rows[0].Cells[3].Text);
+            }
+        }
+
+        [Fact]
+        public void ARowLoadedWithRateZeroSendsNothingUntilGivenARate()
+        {
+            using (UdpClient receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            using (App app = new App(Temp("<Outputs><TelegramConfig Type=\"HEHDT\" PortType=\"None\" TelegramRate=\"0\" /></Outputs>")))
+            {
+                receiver.Client.ReceiveTimeout = 1500;
+                Assert.True(app.Config(0).CreatePort(new NetworkSettings(IPAddress.Loopback, IPAddress.Loopback, ((IPEndPoint)receiver.Client.LocalEndPoint).Port, eNetworkType.Unicast)));
+                IPEndPoint from = null;
+                Assert.Throws<SocketException>(() => receiver.Receive(ref from));
+                app.Config(0).TelegramRate = 2;
+                receiver.Receive(ref from);
+            }
+        }
         #endregion
 
         #region Simulation
@@ -429,6 +492,18 @@ namespace Generate2.Tests
                 Assert.Equal(new[] { 100.0, 0 }, Offset(v));
                 Assert.InRange(v[0], -1, 1);
                 Assert.NotEqual(v[0], Values(app.Sim, t.AddSeconds(1))[0]);
+            }
+        }
+
+        [Fact]
+        public void ASineDepthsVelocityIsItsRateOfChangePerSecond()
+        {
+            // Peak 10 m, cycle 10 s.
+            using (App app = new App(Temp("<DepthSettings Mode=\"Sine\" Peak=\"10\" CycleTime=\"10000\" />")))
+            {
+                DateTime t = DateTime.UtcNow;
+                double change = (Values(app.Sim, t.AddTicks(5000))[6] - Values(app.Sim, t.AddTicks(-5000))[6]) / 0.001;
+                Assert.Equal(change, Values(app.Sim, t)[12], 3);
             }
         }
 
@@ -483,6 +558,39 @@ namespace Generate2.Tests
                 Assert.Equal(new[] { 50.0, 0 }, Offset(v));
             }
         }
+
+        [Fact]
+        public void CASIUSApplyWithABadAngleLeavesTheAppliedRadius()
+        {
+            using (App app = new App(Temp("<Outputs />")))
+            {
+                app.Menu("cASIUSAssistantToolStripMenuItem");
+                CASIUSAssistant casius = F<CASIUSAssistant>(app.Form, "m_CASIUS");
+                Set(casius, "RadiusTextBox", "50");
+                Set(casius, "AngularOffsetTextBox", "x");
+                Assert.Equal("Invalid value for Angular Offset", Message(() => Click(casius, "ApplyButton")));
+                // The default radius of 100 m still applies.
+                F<RadioButton>(casius, "CardinalE0").Checked = true;
+                Assert.Equal(new[] { 100.0, 0 }, Offset(Values(app.Sim, DateTime.UtcNow)));
+            }
+        }
+
+        [Fact]
+        public void CASIUSApplyAfterReopeningKeepsTheChosenPoint()
+        {
+            using (App app = new App(Temp("<Outputs />")))
+            {
+                app.Menu("cASIUSAssistantToolStripMenuItem");
+                CASIUSAssistant casius = F<CASIUSAssistant>(app.Form, "m_CASIUS");
+                F<RadioButton>(casius, "CardinalE180").Checked = true;
+                casius.Close();
+                app.Menu("cASIUSAssistantToolStripMenuItem");
+                Click(casius, "ApplyButton");
+                double[] v = Values(app.Sim, DateTime.UtcNow);
+                Assert.Equal(180, v[4]);
+                Assert.Equal(new[] { 100.0, 0 }, Offset(v));
+            }
+        }
         #endregion
 
         #region Replay, custom string, water depth, about box
@@ -521,6 +629,32 @@ namespace Generate2.Tests
                 Set(dialog, "txtbxDelimiter", "[]");
                 Click(dialog, "btnOK");
                 Assert.Equal(new object[] { true, "[]" }, new object[] { settings.CustomStringDynamic, settings.CustomStringDelimiter });
+            }
+        }
+
+        [Fact]
+        public void XPOSPreviewReleasesEachGraphicsItDrawsWith()
+        {
+            using (TelegramSettingsXPOS dialog = new TelegramSettingsXPOS(new TelegramSettings()))
+            {
+                dialog.Show();
+                Set(dialog, "txtbxXPOSMajor", "5");
+                // A disposed Graphics refuses every call.
+                Assert.Throws<ArgumentException>(() => F<System.Drawing.Graphics>(dialog, "m_graphics").SmoothingMode);
+            }
+        }
+
+        [Fact]
+        public void XPOSTakesAMajorTooLargeForAFloat()
+        {
+            TelegramSettings settings = new TelegramSettings();
+            using (TelegramSettingsXPOS dialog = new TelegramSettingsXPOS(settings))
+            {
+                dialog.Show();
+                Set(dialog, "txtbxXPOSMinor", "1");
+                Set(dialog, "txtbxXPOSMajor", "1e40");
+                Click(dialog, "btnOK");
+                Assert.Equal(new[] { 1e40, 1 }, new[] { settings.XPOSMajor, settings.XPOSMinor });
             }
         }
 
