@@ -259,6 +259,7 @@ namespace Generate2
             }
             catch ( Exception)
             {
+                m_sim.IsLoading = false;
                 MessageBox.Show("Failed to open file " + sFileName);
             }
         }
@@ -266,30 +267,25 @@ namespace Generate2
         private void Import(XmlElement element, XmlDocument document)
         {
             // IsLoading stays true while every section is imported and is cleared after the last
-            // child has been handled, or after a section failed.
+            // child has been handled; if a section fails, the caller's catch clears it.
             m_sim.IsLoading = true;
 
-            try
+            // Children are matched by element name, so these names must stay the same as the ones
+            // Save writes. Unknown elements are ignored, and sections are applied in the order
+            // they appear in the file. Comments and other nodes are skipped.
+            foreach (XmlElement childElement in element.ChildNodes.OfType<XmlElement>())
             {
-                // Children are matched by element name, so these names must stay the same as the
-                // ones Save writes. Unknown elements and other nodes are ignored, and sections are
-                // applied in the order they appear in the file.
-                foreach (XmlElement childElement in element.ChildNodes.OfType<XmlElement>())
-                {
-                    if (childElement.Name.Equals("Outputs")) outputControl1.Import(childElement);
+                if (childElement.Name.Equals("Outputs")) outputControl1.Import(childElement);
 
-                    if (childElement.Name.Equals("LatLongSettings")) LatLongSettings.Import(childElement, document);
-                    if (childElement.Name.Equals("DepthSettings")) DepthSettings.Import(childElement, document);
-                    if (childElement.Name.Equals("PitchSettings")) PitchSettings.Import(childElement, document); 
-                    if (childElement.Name.Equals("RollSettings")) RollSettings.Import(childElement, document);
-                    if (childElement.Name.Equals("HeadingSettings")) HeadingSettings.Import(childElement, document);
-                    if (childElement.Name.Equals("SimulationSettings")) m_sim.Import(childElement, document);
-                }
+                if (childElement.Name.Equals("LatLongSettings")) LatLongSettings.Import(childElement, document);
+                if (childElement.Name.Equals("DepthSettings")) DepthSettings.Import(childElement, document);
+                if (childElement.Name.Equals("PitchSettings")) PitchSettings.Import(childElement, document); 
+                if (childElement.Name.Equals("RollSettings")) RollSettings.Import(childElement, document);
+                if (childElement.Name.Equals("HeadingSettings")) HeadingSettings.Import(childElement, document);
+                if (childElement.Name.Equals("SimulationSettings")) m_sim.Import(childElement, document);
             }
-            finally
-            {
-                m_sim.IsLoading = false;
-            }
+
+            m_sim.IsLoading = false;
         }
 
         private void saveToolStripMenuItem_Click(object sender, EventArgs e)
