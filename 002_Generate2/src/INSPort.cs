@@ -115,9 +115,9 @@ namespace Generate2
                 lock (this)
                 {
                     NetworkStream stream = (NetworkStream)asyncResult.AsyncState;
-                    // The read loop continues until CanRead is false or BeginRead throws; a closed
-                    // client ends it silently.
-                    if (stream != null && stream.CanRead)
+                    // The read loop continues until the client ends its stream (EndRead returns 0),
+                    // CanRead is false or a read throws; a closed client ends it silently.
+                    if (stream != null && stream.EndRead(asyncResult) > 0 && stream.CanRead)
                     {
                         stream.BeginRead(m_ReceiveBuffer, 0, m_ReceiveBuffer.Length, m_AsyncReadCallback, asyncResult.AsyncState);
                     }
@@ -130,14 +130,19 @@ namespace Generate2
 
         public void RemoveClientConnection(IPAddress addr, ushort port)
         {
-            foreach (TcpClient client in m_ClientConnections)
+            lock (m_ClientConnections)
             {
-                if (client.Client.LocalEndPoint.Equals((new System.Net.IPEndPoint(addr, port))))
+                foreach (TcpClient client in m_ClientConnections)
                 {
-                    client.GetStream().Close();
-                    client.Close();
-                    m_ClientConnections.Remove(client);
-                    return;
+                    // Every accepted client shares the listener's local endpoint, so the client is
+                    // told apart by its remote one.
+                    if ((new System.Net.IPEndPoint(addr, port)).Equals(client.Client.RemoteEndPoint))
+                    {
+                        client.GetStream().Close();
+                        client.Close();
+                        m_ClientConnections.Remove(client);
+                        return;
+                    }
                 }
             }
         }
@@ -146,7 +151,9 @@ namespace Generate2
         {
             lock (m_ClientConnections)
             {
-                foreach (TcpClient client in m_ClientConnections)
+                // A copy is walked so that a failed client can be removed while the rest still get
+                // the buffer.
+                foreach (TcpClient client in m_ClientConnections.ToArray())
                 {
                     bool removeClientConn = false;
 
@@ -176,13 +183,10 @@ namespace Generate2
                     {
                         removeClientConn = true;
                     }
-                    // Removing inside the foreach would break enumeration, so the method returns
-                    // straight after, leaving the rest of this buffer unsent to later clients.
                     if (removeClientConn)
                     {
                         client.Close();
                         m_ClientConnections.Remove(client);
-                        return; // returning here allows the whole list to be checked on each call to write
                     }
                 }
             }

@@ -20,8 +20,8 @@ namespace Generate2
         private readonly Multimedia.Timer m_TXScheduler = new Multimedia.Timer();	// TX timing
         private readonly object m_Lock = new object();	// Thread locking
         /// <summary>
-        /// Pending timed sends. Only touched under m_Lock by the add path and by the timer tick,
-        /// which removes each entry once it has run.
+        /// Pending timed sends. Only touched under m_Lock by the add path, by Disconnect, which
+        /// clears it, and by the timer tick, which removes each entry once it has run.
         /// </summary>
         private readonly List<ScheduledData> m_SheduledData = new List<ScheduledData>();
         /// <summary>
@@ -51,6 +51,7 @@ namespace Generate2
             }
             catch (SocketException)
             {
+                m_tcpClient.Close();
                 throw;
             }
 
@@ -71,6 +72,13 @@ namespace Generate2
 
         public void Disconnect()
         {
+            // The scheduler stops with the client, so no tick sends on it afterwards, and drops
+            // what it still holds; a scheduled Transmit on an open port starts it again.
+            m_TXScheduler.Stop();
+            lock (m_Lock)
+            {
+                m_SheduledData.Clear();
+            }
             if (m_tcpClient != null)
             {
                 try
@@ -140,16 +148,19 @@ namespace Generate2
         /// </summary>
         public bool Transmit(byte[] Bytes)
         {
-            if (m_SheduledData.Count > 0)
+            // The timer callback, which holds m_Lock and alone sets the event, does not wait.
+            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
                 m_ScheduledCommsEvent.WaitOne(10000);
 
             bool bGoodTX = false;
+            // Disconnect may clear the field at any time, so it is read once.
+            TcpClient client = m_tcpClient;
 
             try
             {
-                if (m_tcpClient.Connected)
+                if (client != null && client.Connected)
                 {
-                    m_tcpClient.Client.Send(Bytes);
+                    client.Client.Send(Bytes);
                     bGoodTX = true;
                 }
             }
@@ -174,7 +185,16 @@ namespace Generate2
                     {
                         if (now >= (scheduledData.TransmissionTime - TimeSpan.FromTicks(100L)))
                         {
-                            scheduledData.Execute();
+                            try
+                            {
+                                scheduledData.Execute();
+                            }
+                            catch (Exception ex)
+                            {
+                                // A failed message is logged and removed like a sent one, so it is
+                                // not retried every tick.
+                                WindowsEvent.Log(ex.ToString());
+                            }
                             RemoveList.Add(scheduledData);
                         }
                     }

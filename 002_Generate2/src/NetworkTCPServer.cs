@@ -59,6 +59,13 @@ namespace Generate2
 
         public void Disconnect()
         {
+            // The scheduler stops with the listener and drops what it still holds; a scheduled
+            // Transmit on an open port starts it again.
+            m_TXScheduler.Stop();
+            lock (m_Lock)
+            {
+                m_SheduledData.Clear();
+            }
             if (m_tcpListener != null)
             {
                 // Stops the listener before dropping clients. Clearing the field makes later timed
@@ -84,8 +91,15 @@ namespace Generate2
         {
             if (m_clientSockets[index] != null)
             {
-                // Disconnect(false) does not allow the socket to be reused.
-                m_clientSockets[index].Disconnect(false);
+                try
+                {
+                    // Disconnect(false) does not allow the socket to be reused.
+                    m_clientSockets[index].Disconnect(false);
+                }
+                catch (SocketException)
+                {
+                    // A dropped client's socket may refuse; its slot is cleared all the same.
+                }
                 m_clientSockets[index] = null;
             }
         }
@@ -93,10 +107,12 @@ namespace Generate2
         public bool Transmit(byte[] DataToWrite, InstrumentTime TransmissionTime)
         {
             bool bGoodTX = false;
+            // Disconnect may clear the field at any time, so it is read once.
+            TcpListener listener = m_tcpListener;
 
-            if (m_tcpListener != null)
+            if (listener != null)
             {
-                lock (m_tcpListener)
+                lock (listener)
                 {
                     if (TransmissionTime != InstrumentTime.MinValue && TransmissionTime.Originator == 1L)
                     {
@@ -134,16 +150,22 @@ namespace Generate2
         /// </summary>
         public bool Transmit(byte[] Bytes)
         {
-            if (m_SheduledData.Count > 0)
+            // The timer callback, which holds m_Lock and alone sets the event, does not wait.
+            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
                 m_ScheduledCommsEvent.WaitOne(10000);
 
             bool bGoodTX = false;
+            TcpListener listener = m_tcpListener;
 
             try
             {
+                // Once disconnected there is no listener and nothing is sent.
+                if (listener == null)
+                    return false;
+
                 // Pending() does not block, so a send never waits for a client to connect.
-                if (m_tcpListener.Pending())
-                    m_clientSockets.Add(m_tcpListener.AcceptSocket());
+                if (listener.Pending())
+                    m_clientSockets.Add(listener.AcceptSocket());
 
                 for (int i = 0; i < m_clientSockets.Count; i ++)
                 {
@@ -195,7 +217,16 @@ namespace Generate2
                     {
                         if (now >= (scheduledData.TransmissionTime - TimeSpan.FromTicks(100L)))
                         {
-                            scheduledData.Execute();
+                            try
+                            {
+                                scheduledData.Execute();
+                            }
+                            catch (Exception ex)
+                            {
+                                // A failed message is logged and removed like a sent one, so it is
+                                // not retried every tick.
+                                WindowsEvent.Log(ex.ToString());
+                            }
                             RemoveList.Add(scheduledData);
                         }
                     }

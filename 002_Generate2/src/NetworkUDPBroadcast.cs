@@ -30,14 +30,15 @@ namespace Generate2
             // The client is still null in the constructor, so this call does nothing.
             Disconnect();
 
-            m_udpClient = new UdpClient(new IPEndPoint(adaptorIpAddress, port));
+            m_udpClient = new UdpClient(adaptorIpAddress.AddressFamily);
             if (m_udpClient == null)
                 throw new SocketException();
 
-            // ReuseAddress is set after the bind inside the UdpClient constructor, so it does not
-            // affect that bind.
+            // ReuseAddress is set before the bind, so another socket already bound to the port
+            // does not stop this one.
             m_udpClient.Client.SetSocketOption(SocketOptionLevel.Socket,
                      SocketOptionName.ReuseAddress, true);
+            m_udpClient.Client.Bind(new IPEndPoint(adaptorIpAddress, port));
             m_endPoint = new IPEndPoint(IPAddress.Broadcast, port);
 
             // Setup the TX timing scheduler
@@ -55,6 +56,13 @@ namespace Generate2
 
         public void Disconnect()
         {
+            // The scheduler stops with the client and drops what it still holds; a scheduled
+            // Transmit on an open port starts it again.
+            m_TXScheduler.Stop();
+            lock (m_Lock)
+            {
+                m_SheduledData.Clear();
+            }
             if (m_udpClient != null)
             {
                 try
@@ -114,20 +122,26 @@ namespace Generate2
         }
 
         /// <summary>
-        /// Broadcast send. Returns false if the socket throws. Blocks up to 10 s while timed sends
-        /// are still queued.
+        /// Broadcast send. Returns false if the socket throws or is closed. Blocks up to 10 s while
+        /// timed sends are still queued.
         /// </summary>
         public bool Transmit(byte[] Bytes)
         {
-            if (m_SheduledData.Count > 0)
+            // The timer callback, which holds m_Lock and alone sets the event, does not wait.
+            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
                 m_ScheduledCommsEvent.WaitOne(10000);
 
             bool bGoodTX = false;
+            UdpClient client = m_udpClient;
 
             try
             {
-                m_udpClient.Send(Bytes, Bytes.Length, m_endPoint);
-                bGoodTX = true;
+                // A closed client sends nothing.
+                if (client != null)
+                {
+                    client.Send(Bytes, Bytes.Length, m_endPoint);
+                    bGoodTX = true;
+                }
             }
             catch (SocketException)
             {
@@ -151,7 +165,16 @@ namespace Generate2
                     {
                         if (now >= (scheduledData.TransmissionTime - TimeSpan.FromTicks(100L)))
                         {
-                            scheduledData.Execute();
+                            try
+                            {
+                                scheduledData.Execute();
+                            }
+                            catch (Exception ex)
+                            {
+                                // A failed message is logged and removed like a sent one, so it is
+                                // not retried every tick.
+                                WindowsEvent.Log(ex.ToString());
+                            }
                             RemoveList.Add(scheduledData);
                         }
                     }

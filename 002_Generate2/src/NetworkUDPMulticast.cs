@@ -73,6 +73,13 @@ namespace Generate2
         /// </summary>
         public void Disconnect()
         {
+            // The scheduler stops with the client and drops what it still holds; a scheduled
+            // Transmit on an open port starts it again.
+            m_TXScheduler.Stop();
+            lock (m_Lock)
+            {
+                m_SheduledData.Clear();
+            }
             if (m_udpClient != null)
             {
                 try
@@ -149,20 +156,24 @@ namespace Generate2
         public bool Transmit(byte[] Bytes)
         {
             // Count is read without m_Lock, so the wait follows whatever count is seen at the
-            // moment.
-            if (m_SheduledData.Count > 0)
+            // moment. The timer callback, which holds m_Lock and alone sets the event, does not
+            // wait.
+            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
             {
                 m_ScheduledCommsEvent.WaitOne(10000);
             }
 
             bool bSent = false;
+            UdpClient client = m_udpClient;
 
             try
             {
-                // With no client open this throws a NullReferenceException, which the
-                // SocketException catch does not handle.
-                m_udpClient.Send(Bytes, Bytes.Length, m_endPoint);
-                bSent = true;
+                // With no client open nothing is sent and false is returned.
+                if (client != null)
+                {
+                    client.Send(Bytes, Bytes.Length, m_endPoint);
+                    bSent = true;
+                }
                 
             }
             catch (SocketException)
@@ -436,7 +447,16 @@ namespace Generate2
                         // which is well under the 1 ms timer period.
                         if (pcNow >= data.TransmissionTime - TimeSpan.FromTicks(100))
                         {
-                            data.Execute();
+                            try
+                            {
+                                data.Execute();
+                            }
+                            catch (Exception exc)
+                            {
+                                // A failed message is logged and removed like a sent one, so it is
+                                // not retried every tick.
+                                WindowsEvent.Log(exc.ToString());
+                            }
                             // Items are collected first and removed afterwards because removing
                             // from a list inside its own foreach throws.
                             RemoveList.Add(data);

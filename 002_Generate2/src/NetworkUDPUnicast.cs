@@ -70,6 +70,13 @@ namespace Generate2
         /// </summary>
         public void Disconnect()
         {
+            // The scheduler stops with the client and drops what it still holds; a scheduled
+            // Transmit on an open port starts it again.
+            m_TXScheduler.Stop();
+            lock (m_Lock)
+            {
+                m_SheduledData.Clear();
+            }
             if (m_udpClient != null)
             {
                 try
@@ -143,20 +150,25 @@ namespace Generate2
         public bool Transmit(byte[] Bytes)
         {
             // Count is read without m_Lock, so the wait follows whatever count is seen at the
-            // moment.
-            if (m_SheduledData.Count > 0)
+            // moment. The timer callback, which holds m_Lock and alone sets the event, does not
+            // wait.
+            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
             {
                 m_ScheduledCommsEvent.WaitOne(10000);
             }
 
             bool bSent = false;
+            UdpClient client = m_udpClient;
 
             try
             {
                 // This depends on the Connect in the constructor; if that Connect failed, the send
-                // throws a SocketException and false is returned.
-                m_udpClient.Client.Send(Bytes);
-                bSent = true;
+                // throws a SocketException and false is returned. A closed client sends nothing.
+                if (client != null)
+                {
+                    client.Client.Send(Bytes);
+                    bSent = true;
+                }
 
             }
             catch (SocketException)
@@ -430,7 +442,16 @@ namespace Generate2
                         // timer period.
                         if (pcNow >= data.TransmissionTime - TimeSpan.FromTicks(100))
                         {
-                            data.Execute();
+                            try
+                            {
+                                data.Execute();
+                            }
+                            catch (Exception exc)
+                            {
+                                // A failed message is logged and removed like a sent one, so it is
+                                // not retried every tick.
+                                WindowsEvent.Log(exc.ToString());
+                            }
                             // Removal is deferred because changing the list inside its own foreach
                             // throws.
                             RemoveList.Add(data);

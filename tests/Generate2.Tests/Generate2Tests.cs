@@ -472,6 +472,127 @@ namespace Generate2.Tests
         }
         #endregion
 
+        #region Network ports
+        /// <summary>A PC time ms from now, at which the network ports' 1 ms scheduler sends.</summary>
+        static InstrumentTime In(int ms) => PCInstrumentTime.Now + TimeSpan.FromMilliseconds(ms);
+
+        /// <summary>Each network port type, sending to or listening on 127.0.0.1:port.</summary>
+        static ICommunicationDevice[] NetworkPorts(int port) => new ICommunicationDevice[]
+        {
+            new NetworkTCPClient(IPAddress.Loopback, port), new NetworkTCPServer(IPAddress.Loopback, Ixmebex.IPHelpers.GetFreePort(IPAddress.Loopback)),
+            new NetworkUDPUnicast(IPAddress.Loopback, port), new NetworkUDPMulticast(IPAddress.Loopback, IPAddress.Parse("239.255.42.42"), port),
+            new NetworkUDPBroadcast(IPAddress.Loopback, Ixmebex.IPHelpers.GetFreePort(IPAddress.Loopback)),
+        };
+
+        [Fact]
+        public void ClosedNetworkPortsStopTheirSchedulerAndSendNothing()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            foreach (ICommunicationDevice port in NetworkPorts(((IPEndPoint)listener.LocalEndpoint).Port))
+            {
+                // Still queued at Close.
+                Assert.True(port.Transmit(new byte[] { 1 }, In(1000)));
+                port.Close();
+                Assert.False(F<Multimedia.Timer>(port, "m_TXScheduler").IsRunning, port.GetType().Name);
+                Assert.False(port.Transmit(new byte[] { 2 }), port.GetType().Name);
+            }
+            listener.Stop();
+        }
+
+        [Fact]
+        public void ScheduledSendsDueInOneTickGoOutTogether()
+        {
+            using (UdpClient receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                receiver.Client.ReceiveTimeout = 2000;
+                NetworkUDPUnicast port = new NetworkUDPUnicast(IPAddress.Loopback, ((IPEndPoint)receiver.Client.LocalEndPoint).Port);
+                InstrumentTime due = In(200);
+                port.Transmit(new byte[] { 1 }, due);
+                port.Transmit(new byte[] { 2 }, due);
+                IPEndPoint from = null;
+                Assert.Equal(new byte[] { 1 }, receiver.Receive(ref from));
+                Assert.Equal(new byte[] { 2 }, receiver.Receive(ref from));
+                port.Close();
+            }
+        }
+
+        [Fact]
+        public void AScheduledSendThatThrowsIsDroppedAndTheOthersGoOutOnce()
+        {
+            using (UdpClient receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                receiver.Client.ReceiveTimeout = 2000;
+                NetworkUDPUnicast port = new NetworkUDPUnicast(IPAddress.Loopback, ((IPEndPoint)receiver.Client.LocalEndPoint).Port);
+                InstrumentTime due = In(200);
+                port.Transmit(new byte[] { 1 }, due);
+                // No data: its send throws.
+                port.Transmit(null, due);
+                port.Transmit(new byte[] { 3 }, In(400));
+                IPEndPoint from = null;
+                Assert.Equal(new byte[] { 1 }, receiver.Receive(ref from));
+                Assert.Equal(new byte[] { 3 }, receiver.Receive(ref from));
+                port.Close();
+            }
+        }
+
+        [Fact]
+        public void AnINSPortRemovesTheClientAtTheGivenAddressAndPort()
+        {
+            int p = Ixmebex.IPHelpers.GetFreePort(IPAddress.Loopback);
+            INSPort ins = new INSPort(IPAddress.Loopback, (ushort)p);
+            using (TcpClient kept = new TcpClient("127.0.0.1", p))
+            using (TcpClient removed = new TcpClient("127.0.0.1", p))
+            {
+                NSHTests.Until(() => F<List<TcpClient>>(ins, "m_ClientConnections").Count == 2);
+                removed.Client.ReceiveTimeout = kept.Client.ReceiveTimeout = 2000;
+                IPEndPoint end = (IPEndPoint)removed.Client.LocalEndPoint;
+                ins.RemoveClientConnection(end.Address, (ushort)end.Port);
+                ins.WriteToAllClientConnections(new byte[] { 7 });
+                Assert.Equal(7, kept.GetStream().ReadByte());
+                Assert.Equal(-1, removed.GetStream().ReadByte());
+            }
+        }
+
+        [Fact]
+        public void AnINSPortKeepsWritingToTheOtherClientsWhenOneDrops()
+        {
+            int p = Ixmebex.IPHelpers.GetFreePort(IPAddress.Loopback);
+            INSPort ins = new INSPort(IPAddress.Loopback, (ushort)p);
+            List<TcpClient> clients = F<List<TcpClient>>(ins, "m_ClientConnections");
+            TcpClient dropped = new TcpClient("127.0.0.1", p);
+            NSHTests.Until(() => clients.Count == 1);
+            using (TcpClient kept = new TcpClient("127.0.0.1", p))
+            {
+                NSHTests.Until(() => clients.Count == 2);
+                kept.Client.ReceiveTimeout = 2000;
+                // Reset rather than closed in turn, so the next write to it fails.
+                dropped.Client.LingerState = new LingerOption(true, 0);
+                dropped.Close();
+                Thread.Sleep(100);
+                ins.WriteToAllClientConnections(new byte[] { 7 });
+                Assert.Equal(7, kept.GetStream().ReadByte());
+                Assert.Single(clients);
+            }
+        }
+
+        [Fact]
+        public void AnINSPortStopsReadingFromAClientThatClosed()
+        {
+            int p = Ixmebex.IPHelpers.GetFreePort(IPAddress.Loopback);
+            INSPort ins = new INSPort(IPAddress.Loopback, (ushort)p);
+            TcpClient client = new TcpClient("127.0.0.1", p);
+            NSHTests.Until(() => F<List<TcpClient>>(ins, "m_ClientConnections").Count == 1);
+            // Counts the reads issued after the first one.
+            int reads = 0;
+            AsyncCallback read = F<AsyncCallback>(ins, "m_AsyncReadCallback");
+            ins.GetType().GetField("m_AsyncReadCallback", Any).SetValue(ins, new AsyncCallback(r => { Interlocked.Increment(ref reads); read(r); }));
+            client.Close();
+            Thread.Sleep(500);
+            Assert.Equal(0, reads);
+        }
+        #endregion
+
         #region Simulation
         [Fact]
         public void PatternsGivePositionDepthAttitudeAndCourseMadeGood()
