@@ -501,7 +501,7 @@ namespace Generate2.Tests
         }
 
         [Fact]
-        public void ScheduledSendsDueInOneTickGoOutTogether()
+        public void ScheduledSendsDueInOneTickGoOutTogetherAndOneThatThrowsIsDropped()
         {
             using (UdpClient receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
@@ -510,27 +510,12 @@ namespace Generate2.Tests
                 InstrumentTime due = In(200);
                 port.Transmit(new byte[] { 1 }, due);
                 port.Transmit(new byte[] { 2 }, due);
-                IPEndPoint from = null;
-                Assert.Equal(new byte[] { 1 }, receiver.Receive(ref from));
-                Assert.Equal(new byte[] { 2 }, receiver.Receive(ref from));
-                port.Close();
-            }
-        }
-
-        [Fact]
-        public void AScheduledSendThatThrowsIsDroppedAndTheOthersGoOutOnce()
-        {
-            using (UdpClient receiver = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
-            {
-                receiver.Client.ReceiveTimeout = 2000;
-                NetworkUDPUnicast port = new NetworkUDPUnicast(IPAddress.Loopback, ((IPEndPoint)receiver.Client.LocalEndPoint).Port);
-                InstrumentTime due = In(200);
-                port.Transmit(new byte[] { 1 }, due);
                 // No data: its send throws.
                 port.Transmit(null, due);
                 port.Transmit(new byte[] { 3 }, In(400));
                 IPEndPoint from = null;
                 Assert.Equal(new byte[] { 1 }, receiver.Receive(ref from));
+                Assert.Equal(new byte[] { 2 }, receiver.Receive(ref from));
                 Assert.Equal(new byte[] { 3 }, receiver.Receive(ref from));
                 port.Close();
             }
