@@ -217,16 +217,7 @@ namespace Generate2
                     {
                         if (now >= (scheduledData.TransmissionTime - TimeSpan.FromTicks(100L)))
                         {
-                            try
-                            {
-                                scheduledData.Execute();
-                            }
-                            catch (Exception ex)
-                            {
-                                // A failed message is logged and removed like a sent one, so it is
-                                // not retried every tick.
-                                WindowsEvent.Log(ex.ToString());
-                            }
+                            scheduledData.Execute();
                             RemoveList.Add(scheduledData);
                         }
                     }

@@ -447,16 +447,7 @@ namespace Generate2
                         // which is well under the 1 ms timer period.
                         if (pcNow >= data.TransmissionTime - TimeSpan.FromTicks(100))
                         {
-                            try
-                            {
-                                data.Execute();
-                            }
-                            catch (Exception exc)
-                            {
-                                // A failed message is logged and removed like a sent one, so it is
-                                // not retried every tick.
-                                WindowsEvent.Log(exc.ToString());
-                            }
+                            data.Execute();
                             // Items are collected first and removed afterwards because removing
                             // from a list inside its own foreach throws.
                             RemoveList.Add(data);

@@ -442,16 +442,7 @@ namespace Generate2
                         // timer period.
                         if (pcNow >= data.TransmissionTime - TimeSpan.FromTicks(100))
                         {
-                            try
-                            {
-                                data.Execute();
-                            }
-                            catch (Exception exc)
-                            {
-                                // A failed message is logged and removed like a sent one, so it is
-                                // not retried every tick.
-                                WindowsEvent.Log(exc.ToString());
-                            }
+                            data.Execute();
                             // Removal is deferred because changing the list inside its own foreach
                             // throws.
                             RemoveList.Add(data);

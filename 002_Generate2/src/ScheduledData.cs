@@ -1,3 +1,4 @@
+using System;
 using Ixmebex.Communication;
 using Ixmebex.Helpers;
 
@@ -28,11 +29,19 @@ namespace Generate2
         public PCInstrumentTime TransmissionTime { get; }
 
         /// <summary>
-        /// Sends the data on the device now.
+        /// Sends the data on the device now. A send that throws is logged, so the scheduler removes
+        /// the item like a sent one rather than retry it every tick.
         /// </summary>
         public void Execute()
         {
-            m_device.Transmit(m_data);
+            try
+            {
+                m_device.Transmit(m_data);
+            }
+            catch (Exception ex)
+            {
+                WindowsEvent.Log(ex.ToString());
+            }
         }
     }
 }
