@@ -185,12 +185,12 @@ namespace Ixmebex.Time
                 timeOut = new InstrumentTime(timeIn.Ticks, timeOriginUID);
             else
             {
-                long con2Offset = long.MinValue;
+                long toUIDOffset = long.MinValue;
                 using (m_TimeOffsetsLock.EnterRead())
                 {
                     // If timeOriginUID is not in the mapping we don't know how valid the conversion is.
-                    if (m_TimeOffsets.TryGetValue(timeOriginUID, out con2Offset) && con2Offset != long.MinValue)
-                        timeOut = new InstrumentTime(timeIn.Ticks - con2Offset, timeOriginUID);
+                    if (m_TimeOffsets.TryGetValue(timeOriginUID, out toUIDOffset) && toUIDOffset != long.MinValue)
+                        timeOut = new InstrumentTime(timeIn.Ticks - toUIDOffset, timeOriginUID);
                 }
             }
             return timeOut;
@@ -215,12 +215,12 @@ namespace Ixmebex.Time
                 timeOut = new CommonTime(instTime.Ticks);
             else
             {
-                long con2Offset;
+                long fromUIDOffset;
                 using (m_TimeOffsetsLock.EnterRead())
                 {
                     // If the timeOriginator provided is not in the mapping we don't know how valid the conversion is.
-                    if (m_TimeOffsets.TryGetValue(instTime.Originator, out con2Offset) && con2Offset != long.MinValue)
-                        timeOut = new CommonTime(TimeReference.FixTickRange(instTime.Ticks + con2Offset));
+                    if (m_TimeOffsets.TryGetValue(instTime.Originator, out fromUIDOffset) && fromUIDOffset != long.MinValue)
+                        timeOut = new CommonTime(TimeReference.FixTickRange(instTime.Ticks + fromUIDOffset));
                 }
             }
             return timeOut;  
