@@ -247,10 +247,9 @@ namespace Ixmebex.Time
         /// <returns>An approximate absolute timestamp.</returns>
         public CommonTime GetApproximateCommonTime()
         {
-            PCInstrumentTime pcNow = PCInstrumentTime.Now;
             // If the PC has no offset, this yields CommonTime.MinValue, yet it is still marked
             // valid below.
-            CommonTime cmnNow = ConvertToCommonTime(pcNow);
+            CommonTime cmnNow = ConvertToCommonTime(PCInstrumentTime.Now);
             // Forced valid so log timestamps are always usable, accepting the accuracy loss the
             // summary describes.
             cmnNow.IsValid = true;

@@ -286,8 +286,7 @@ namespace Ixmebex.Time
 						commonTime = m_CurrentTimeConverter.ConvertToCommonTime( timeOfArrival );
 					}
 
-					TimeOffsetResult timeOffsetResult = new TimeOffsetResult( instrumentTime, commonTime, pcTimeOfArrival );
-					m_TimeOffsetResultsTemp[ timeOriginatorUID ] = timeOffsetResult;
+					m_TimeOffsetResultsTemp[ timeOriginatorUID ] = new TimeOffsetResult( instrumentTime, commonTime, pcTimeOfArrival );
 
 					// A repeated response from the same UID overwrites its entry and does not
 					// raise the count. The event is signalled only once every registered
