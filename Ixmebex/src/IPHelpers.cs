@@ -314,7 +314,6 @@ namespace Ixmebex
       public static List<IPAddress> GetAvailableIPAddresses(bool bIncludeLocalHost)
       {
          IPHostEntry localMachineInfo = Dns.GetHostEntry(Dns.GetHostName());
-         IPAddress foundIpAddr;
          List<IPAddress> addresses = new List<IPAddress>();
 
          if (bIncludeLocalHost)
@@ -325,8 +324,7 @@ namespace Ixmebex
             if (!thisIPAddress.Equals(IPAddress.Loopback) &&
                 (thisIPAddress.AddressFamily != AddressFamily.InterNetworkV6))
             {
-               foundIpAddr = thisIPAddress;
-               addresses.Add(foundIpAddr);
+               addresses.Add(thisIPAddress);
             }
          }
          return addresses;
@@ -343,8 +341,7 @@ namespace Ixmebex
          {
             using (System.Net.Sockets.Socket tcpListener = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp))
             {
-               IPEndPoint temEP = new IPEndPoint(ipAddress, 0);
-               tcpListener.Bind(temEP);
+               tcpListener.Bind(new IPEndPoint(ipAddress, 0));
                port = ((IPEndPoint)tcpListener.LocalEndPoint).Port;
                tcpListener.Close();
             }

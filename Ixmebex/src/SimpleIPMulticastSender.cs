@@ -147,8 +147,7 @@ namespace Ixmebex
                      if (curInfo.IPAddress.Equals(addr))
                      {
                         // Send the data to the multicast group
-                        string tmp = "<" + curInfo.IPAddress.ToString() + ">  Port=" + port.ToString() + " Count=" + m_nCount.ToString();
-                        byte[] data = m_TextEncoder.GetBytes(tmp);
+                        byte[] data = m_TextEncoder.GetBytes("<" + curInfo.IPAddress.ToString() + ">  Port=" + port.ToString() + " Count=" + m_nCount.ToString());
                         curInfo.Socket.SendTo(data, endPoint);
                      }
                   }
