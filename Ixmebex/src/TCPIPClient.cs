@@ -39,12 +39,12 @@ namespace Ixmebex
             // m_TcpClient sets it, so no other connect can release this wait.
             m_ConnectionTimeoutEvent.Reset();
 
-            string client = Convert.ToString(ForeignEndPoint.Address);
+            string host = Convert.ToString(ForeignEndPoint.Address);
             int port = ForeignEndPoint.Port;
             m_TcpClient = new TcpClient();
             m_TcpClient.NoDelay = true;
 
-            m_TcpClient.BeginConnect(client, port, new AsyncCallback(CallBackMethod), m_TcpClient);
+            m_TcpClient.BeginConnect(host, port, new AsyncCallback(CallBackMethod), m_TcpClient);
             if (m_ConnectionTimeoutEvent.WaitOne(timeOutMS, false))
             {
                if (IsConnected)
