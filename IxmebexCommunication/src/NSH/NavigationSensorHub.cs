@@ -80,7 +80,7 @@ namespace Ixmebex.NSH
         private ITimeProvider m_TimeProvider;
         private XModem m_XModem;
         bool m_bXModemMode = false;
-        FPGAUpdateStatus m_bFPGAMode = FPGAUpdateStatus.Idle;
+        FPGAUpdateStatus m_FPGAMode = FPGAUpdateStatus.Idle;
 
         private string m_sUTCStringPort = string.Empty;
         private string m_sTriggerPort = string.Empty;
@@ -371,22 +371,22 @@ namespace Ixmebex.NSH
                 if (m_nFPGATimerTicksElapsed > 180)
                 {
                     m_FPGAUpdateTimer.Stop();
-                    m_bFPGAMode = FPGAUpdateStatus.Idle;
-                    FPGAUpdateStatusEventArgs timerEvArgs = new FPGAUpdateStatusEventArgs(m_bFPGAMode, 100, 1000, null);
+                    m_FPGAMode = FPGAUpdateStatus.Idle;
+                    FPGAUpdateStatusEventArgs timerEvArgs = new FPGAUpdateStatusEventArgs(m_FPGAMode, 100, 1000, null);
                     m_FPGAStatusEventHander(this, timerEvArgs);
                 }
                 else
                 {
                     FPGAUpdateStatusEventArgs timerEvArgs;
-                    if (m_bFPGAMode == FPGAUpdateStatus.Idle)
+                    if (m_FPGAMode == FPGAUpdateStatus.Idle)
                     {
-                        timerEvArgs = new FPGAUpdateStatusEventArgs(m_bFPGAMode, 100, 0, null);
+                        timerEvArgs = new FPGAUpdateStatusEventArgs(m_FPGAMode, 100, 0, null);
                     }
                     else
                     {
                         // Progress is the share of the 180 ticks used so far. For example, 90
                         // ticks give 50%.
-                        timerEvArgs = new FPGAUpdateStatusEventArgs(m_bFPGAMode, (100 * m_nFPGATimerTicksElapsed / 180.0), 0, null);
+                        timerEvArgs = new FPGAUpdateStatusEventArgs(m_FPGAMode, (100 * m_nFPGATimerTicksElapsed / 180.0), 0, null);
                     }
                     m_FPGAStatusEventHander(this, timerEvArgs);
                 }
@@ -405,7 +405,7 @@ namespace Ixmebex.NSH
         {
             get 
             {
-                return (!m_bXModemMode && m_bFPGAMode == FPGAUpdateStatus.Idle);
+                return (!m_bXModemMode && m_FPGAMode == FPGAUpdateStatus.Idle);
             }
         }
 
@@ -682,7 +682,7 @@ namespace Ixmebex.NSH
                     {
                         m_XModem.ReceiveBytes(DataPkt.GetBytes());
                     }
-                    else if(m_bFPGAMode != FPGAUpdateStatus.Idle)
+                    else if(m_FPGAMode != FPGAUpdateStatus.Idle)
                     {
                         String sText = Encoding.Default.GetString(DataPkt.GetBytes());
 
@@ -690,7 +690,7 @@ namespace Ixmebex.NSH
                         // several stages reports only the first one tested.
                         if (sText.Contains("CRC Checking"))
                         {
-                            m_bFPGAMode = FPGAUpdateStatus.CRC;
+                            m_FPGAMode = FPGAUpdateStatus.CRC;
                             // CRC checking starts the 3-minute progress timer 5 ticks in, so the
                             // progress shown starts near 3% instead of 0.
                             m_nFPGATimerTicksElapsed = 5;
@@ -698,22 +698,22 @@ namespace Ixmebex.NSH
                         }
                         else if (sText.Contains("Erase"))
                         {
-                            m_bFPGAMode = FPGAUpdateStatus.Erase;
+                            m_FPGAMode = FPGAUpdateStatus.Erase;
                         }
                         else if (sText.Contains("Programming UROW"))
                         {
-                            m_bFPGAMode = FPGAUpdateStatus.Program;
+                            m_FPGAMode = FPGAUpdateStatus.Program;
                         }
                         else if (sText.Contains("Verifying Array"))
                         {
-                            m_bFPGAMode = FPGAUpdateStatus.Verify;
+                            m_FPGAMode = FPGAUpdateStatus.Verify;
                         }
                         else if (sText.Contains("Completed Successfully"))
                         {
-                            m_bFPGAMode = FPGAUpdateStatus.Idle;
+                            m_FPGAMode = FPGAUpdateStatus.Idle;
                             m_FPGAUpdateTimer.Stop();
                         }
-                        FPGAUpdateStatusEventArgs ev = new FPGAUpdateStatusEventArgs(m_bFPGAMode, -1, 0, null);
+                        FPGAUpdateStatusEventArgs ev = new FPGAUpdateStatusEventArgs(m_FPGAMode, -1, 0, null);
                         m_FPGAStatusEventHander(this, ev);
                     }
                     else
@@ -1460,7 +1460,7 @@ namespace Ixmebex.NSH
                 // drives the FPGA status until "Completed Successfully" returns it to Idle.
                 if (m_XModem.XmodemTransmit(xmtd.Bytes, xmtd.Bytes.Length, 20) > 0)
                 {
-                    m_bFPGAMode = FPGAUpdateStatus.CRC;
+                    m_FPGAMode = FPGAUpdateStatus.CRC;
                 }
             }
             catch (Exception)
