@@ -70,7 +70,7 @@ namespace Ixmebex.NSH
 
         private PCInstrumentTime m_lastReplyTime = PCInstrumentTime.MinValue;
 
-        private EventHandler<FPGAUpdateStatusEventArgs> m_FPGAStatusEventHander;
+        private EventHandler<FPGAUpdateStatusEventArgs> m_FPGAStatusEventHandler;
 
         private PCInstrumentTime m_lastReconnectTime = PCInstrumentTime.MinValue;
         private PCInstrumentTime m_TimeMsgReceived = PCInstrumentTime.MinValue;
@@ -373,7 +373,7 @@ namespace Ixmebex.NSH
                     m_FPGAUpdateTimer.Stop();
                     m_FPGAMode = FPGAUpdateStatus.Idle;
                     FPGAUpdateStatusEventArgs timerEvArgs = new FPGAUpdateStatusEventArgs(m_FPGAMode, 100, 1000, null);
-                    m_FPGAStatusEventHander(this, timerEvArgs);
+                    m_FPGAStatusEventHandler(this, timerEvArgs);
                 }
                 else
                 {
@@ -388,7 +388,7 @@ namespace Ixmebex.NSH
                         // ticks give 50%.
                         timerEvArgs = new FPGAUpdateStatusEventArgs(m_FPGAMode, (100 * m_nFPGATimerTicksElapsed / 180.0), 0, null);
                     }
-                    m_FPGAStatusEventHander(this, timerEvArgs);
+                    m_FPGAStatusEventHandler(this, timerEvArgs);
                 }
             }
             catch (Exception ex)
@@ -714,7 +714,7 @@ namespace Ixmebex.NSH
                             m_FPGAUpdateTimer.Stop();
                         }
                         FPGAUpdateStatusEventArgs ev = new FPGAUpdateStatusEventArgs(m_FPGAMode, -1, 0, null);
-                        m_FPGAStatusEventHander(this, ev);
+                        m_FPGAStatusEventHandler(this, ev);
                     }
                     else
                     {
@@ -1412,7 +1412,7 @@ namespace Ixmebex.NSH
         {
             // The handler is kept for the whole update. The timer and the reply decoder call it
             // without a null check, so it must not be null.
-            m_FPGAStatusEventHander = PacketSentEvent;
+            m_FPGAStatusEventHandler = PacketSentEvent;
             bool bResult = false;
             try
             {
@@ -1444,7 +1444,7 @@ namespace Ixmebex.NSH
             // XModem progress is divided by 32.2, so a complete transfer shows as about 3.1% of
             // the whole FPGA update. The rest is filled in by the CRC-stage timer.
             FPGAUpdateStatusEventArgs ev = new FPGAUpdateStatusEventArgs(FPGAUpdateStatus.XModem, e.PercentageComplete/32.2, e.Error, e);
-            m_FPGAStatusEventHander(this, ev);
+            m_FPGAStatusEventHandler(this, ev);
         }
 
         private void FPGAXModemTransmitThread(Object o)
