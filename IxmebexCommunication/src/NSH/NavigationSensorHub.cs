@@ -837,15 +837,15 @@ namespace Ixmebex.NSH
                 m_lastReplyTime = nowPC;
 
                 Match match = Regex.Match(sReply, m_sDateTimeWithMsRegEx);
-                int nDay = int.Parse(match.Groups["Year"].ToString());
+                int nYear = int.Parse(match.Groups["Year"].ToString());
                 int nMonth = int.Parse(match.Groups["Month"].ToString());
-                int nYear = int.Parse(match.Groups["Day"].ToString());
+                int nDay = int.Parse(match.Groups["Day"].ToString());
 
                 int nHours = int.Parse(match.Groups["Hour"].ToString());
                 int nMins = int.Parse(match.Groups["Minute"].ToString());
                 double nSeconds = double.Parse(match.Groups["Second"].ToString(), CultureInfo.InvariantCulture);
 
-                DateTime datetime = new DateTime(nDay, nMonth, nYear, nHours, nMins, 0, DateTimeKind.Utc);
+                DateTime datetime = new DateTime(nYear, nMonth, nDay, nHours, nMins, 0, DateTimeKind.Utc);
                 m_EshCommonTime = datetime + TimeSpan.FromSeconds(nSeconds);
                 m_TimeMsgReceived = now;
 
