@@ -1175,35 +1175,35 @@ namespace Ixmebex.NSH
             // Saves the previous state before decoding, so that an event is published only when
             // the state actually changed. Voltage or current changes alone fire the property
             // update but no event.
-            PSUStatus tcvr3PSUStatus = m_Tcvr3PSUStatus;
+            PSUStatus previousTcvrPSUStatus = m_Tcvr3PSUStatus;
             if(DecodeTcvrPwrSupplyStatus(sReply, m_sTcvr3PSUStatusRegEx, ref m_Tcvr3PSUStatus, ref m_dTcvr3Voltage, ref m_dTcvr3Current))
             {
                 m_lastReplyTime = nowPC;
                 nNavControllerPropertiesToFire = nNavControllerPropertiesToFire | NavControllerPropertyField.Tcvr3;
-                if (tcvr3PSUStatus != m_Tcvr3PSUStatus)
+                if (previousTcvrPSUStatus != m_Tcvr3PSUStatus)
                 {
                     //TCVR3 is connected to Tx/Rx slot3 and this is terrible Hardware engineering practice to reference a
                     //connector using a reference other than the name as labelled on the connector.
                     PublishEvent(DeviceEvents.eTransceiverPowerFailureSlot3, (m_Tcvr3PSUStatus == PSUStatus.Failed));
                 }
             }
-            tcvr3PSUStatus = m_Tcvr4PSUStatus;
+            previousTcvrPSUStatus = m_Tcvr4PSUStatus;
             if(DecodeTcvrPwrSupplyStatus(sReply, m_sTcvr4PSUStatusRegEx, ref m_Tcvr4PSUStatus, ref m_dTcvr4Voltage, ref m_dTcvr4Current))
             {
                 m_lastReplyTime = nowPC;
                 nNavControllerPropertiesToFire = nNavControllerPropertiesToFire | NavControllerPropertyField.Tcvr4;
-                if (tcvr3PSUStatus != m_Tcvr4PSUStatus)
+                if (previousTcvrPSUStatus != m_Tcvr4PSUStatus)
                 {
                     //Horrible practice, but as above.
                     PublishEvent(DeviceEvents.eTransceiverPowerFailureSlot4, (m_Tcvr4PSUStatus == PSUStatus.Failed));
                 }
             }
-            tcvr3PSUStatus = m_Tcvr5PSUStatus;
+            previousTcvrPSUStatus = m_Tcvr5PSUStatus;
             if(DecodeTcvrPwrSupplyStatus(sReply, m_sTcvr5PSUStatusRegEx, ref m_Tcvr5PSUStatus, ref m_dTcvr5Voltage, ref m_dTcvr5Current))
             {
                 m_lastReplyTime = nowPC;
                 nNavControllerPropertiesToFire = nNavControllerPropertiesToFire | NavControllerPropertyField.Tcvr5;
-                if (tcvr3PSUStatus != m_Tcvr5PSUStatus)
+                if (previousTcvrPSUStatus != m_Tcvr5PSUStatus)
                 {
                     //Horrible practice, but as above.
                     PublishEvent(DeviceEvents.eTransceiverPowerFailureSlot5, (m_Tcvr5PSUStatus == PSUStatus.Failed));
