@@ -919,8 +919,8 @@ namespace Ixmebex.NSH
                 // Seconds become 100 ns ticks: 1.5 s gives 15,000,000 ticks. UTC seconds count
                 // from the Unix epoch, so the epoch's ticks are added to give a DateTime-based
                 // CommonTime.
-                InstrumentTime it = new InstrumentTime((Int64)(nsonTimeSeconds * 10000000), UID.Value);
-                CommonTime ct = new CommonTime((Int64)(utcTimeSeconds * 10000000) + m_PTPTimeZero);
+                InstrumentTime it = new InstrumentTime((Int64)(nsonTimeSeconds * TimeSpan.TicksPerSecond), UID.Value);
+                CommonTime ct = new CommonTime((Int64)(utcTimeSeconds * TimeSpan.TicksPerSecond) + m_PTPTimeZero);
 
                 // set the latest arrival time to this time
                 m_TimeMsgReceived = nowPC;
