@@ -489,7 +489,7 @@ namespace Ixmebex.Communication
                 // key that is already present.
                 if (m_CommunicationControllers.Keys.Contains(uid) == false)
                 {
-                    m_CommunicationControllers.Add((DeviceUID)iNavigationController.UID, iNavigationController);
+                    m_CommunicationControllers.Add(iNavigationController.UID, iNavigationController);
                     iNavigationController.SubscribeTo_DeviceAlarms(NavControllerAlarmUpdateHandler, 0);
                     iNavigationController.SubscribeTo_DeviceEvents(NavControllerEventUpdateHandler, 0);
                     iNavigationController.SubscribeTo_NavControllerPropertyChanged(NavControllerPropertyUpdateHandler, 0);
@@ -754,7 +754,7 @@ namespace Ixmebex.Communication
                             iNavigationController.Load(item);
                             // If a UID from the XML is already present, Add throws. The catch
                             // below logs it and moves on to the next item.
-                            m_CommunicationControllers.Add((DeviceUID)iNavigationController.UID, iNavigationController);
+                            m_CommunicationControllers.Add(iNavigationController.UID, iNavigationController);
                             m_TimeProvider.HaveNshOrEsh = true;
                             bloadOk = true;
                         }
@@ -797,7 +797,7 @@ namespace Ixmebex.Communication
                             iNavigationController.SubscribeTo_NavControllerPropertyChanged(NavControllerPropertyUpdateHandler, 0);
                             iNavigationController.SubscribeTo_NavControllerConnected(NavControllerConnectedHandler, 0);
                             iNavigationController.Load(item);
-                            m_CommunicationControllers.Add((DeviceUID)iNavigationController.UID, iNavigationController);
+                            m_CommunicationControllers.Add(iNavigationController.UID, iNavigationController);
                             m_TimeProvider.HaveNshOrEsh = true;
                         }
                     }

@@ -96,7 +96,7 @@ namespace Ixmebex.Communication
                     Checksum ^= ResultingBytes[i];
                 }
 
-                ResultingBytes.Add((byte)Checksum);
+                ResultingBytes.Add(Checksum);
             }
 
             //End of frame

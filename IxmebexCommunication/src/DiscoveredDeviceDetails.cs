@@ -92,7 +92,7 @@ namespace Ixmebex.Communication
 		// Device instance - only for HPT to know which HPT type it is.
 		public int HPTInstance
 		{
-			get { return (int)m_u32_DeviceInstance; }
+			get { return m_u32_DeviceInstance; }
 		}
 
 		// Device instance - only for Lodestar to know which lodestar type it is.
