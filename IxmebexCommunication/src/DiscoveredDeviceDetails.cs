@@ -65,7 +65,7 @@ namespace Ixmebex.Communication
 		/// Stores the raw signed instance value. HPTInstance and LodestarInstance read the same
 		/// field in different ways.
 		/// </summary>
-		private int m_u32_DeviceInstance;
+		private int m_n32_DeviceInstance;
 		private EDeviceStatus m_eDeviceStatus;
 		private uint m_u32_IxmebexUniqueID;
 		private string m_szDeviceName;
@@ -92,7 +92,7 @@ namespace Ixmebex.Communication
 		// Device instance - only for HPT to know which HPT type it is.
 		public int HPTInstance
 		{
-			get { return m_u32_DeviceInstance; }
+			get { return m_n32_DeviceInstance; }
 		}
 
 		// Device instance - only for Lodestar to know which lodestar type it is.
@@ -100,7 +100,7 @@ namespace Ixmebex.Communication
 		{
 			// Values outside EDeviceInstances_Lodestar cast through unchanged and do not map to a
 			// named member.
-			get { return (EDeviceInstances_Lodestar)m_u32_DeviceInstance; }
+			get { return (EDeviceInstances_Lodestar)m_n32_DeviceInstance; }
 		}
 
 		// device status property.
@@ -202,7 +202,7 @@ namespace Ixmebex.Communication
 			m_szProtocolVersion = "0.0";
 			m_szManufacturer = "Unknown";
 			m_eDeviceType = EDeviceTypes.Unknown;
-            m_u32_DeviceInstance = -1;
+            m_n32_DeviceInstance = -1;
 			m_eDeviceStatus = EDeviceStatus.Unknown;
 			m_n64_UniqueID = 0;
 			m_u32_IxmebexUniqueID = 0;
@@ -274,7 +274,7 @@ namespace Ixmebex.Communication
 			Array.Copy(aby_ReceivedData, (n32_CP + n32_offsetIndex), aby_ReConvertInt, 0, 4);
 			if (BitConverter.IsLittleEndian)            //reverse the bytes to get the right value
 				Array.Reverse(aby_ReConvertInt);
-			m_u32_DeviceInstance = BitConverter.ToInt32(aby_ReConvertInt, 0);
+			m_n32_DeviceInstance = BitConverter.ToInt32(aby_ReConvertInt, 0);
 			n32_CP += 4;
 			
 			
