@@ -129,9 +129,9 @@ namespace Ixmebex.Communication
         /// Identifies and cuts out a packet from the byte packet
         /// </summary>
         /// <param name="dataByteList"></param>
-        /// <param name="PacketSequnces"></param>
+        /// <param name="PacketSequences"></param>
         /// <returns></returns>
-        public List<DataPacket> GetDataPacketFromBytes(List<DataByte> dataByteList, byte[] PacketSequnces)
+        public List<DataPacket> GetDataPacketFromBytes(List<DataByte> dataByteList, byte[] PacketSequences)
         {
             List<DataPacket> dataPackets = new List<DataPacket>();
             using (m_DataBytesLock.EnterWrite(33000))
@@ -145,11 +145,11 @@ namespace Ixmebex.Communication
                 {
                     int nPacketMaxEndIndex = -1;
                     bCheckBuffer = false;
-                    for (int i = 0; i < PacketSequnces.Length; i++)
+                    for (int i = 0; i < PacketSequences.Length; i++)
                     {
                         // Uses the furthest first occurrence among all terminator bytes, so one
                         // cut can hold several packets.
-                        int nPosition = Array.IndexOf(GetBytes(), PacketSequnces[i]);
+                        int nPosition = Array.IndexOf(GetBytes(), PacketSequences[i]);
 
                         nPacketMaxEndIndex = Math.Max(nPacketMaxEndIndex, nPosition);
                     }
