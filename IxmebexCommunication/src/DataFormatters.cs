@@ -70,8 +70,8 @@ namespace Ixmebex.Communication
             List<byte> ResultingBytes = new List<byte>();
 
             //Start of frame
-            ResultingBytes.Add((byte)0x10);
-            ResultingBytes.Add((byte)0x02);
+            ResultingBytes.Add((byte)CHARCODES.DLE);
+            ResultingBytes.Add((byte)CHARCODES.STX);
 
             //Actual Data
             for (int i = 0; i < bytesToSend.Count; i++)
@@ -79,9 +79,9 @@ namespace Ixmebex.Communication
                 ResultingBytes.Add(bytesToSend[i]);
                 // Each data DLE is doubled so the receiver does not read it as a frame control
                 // pair; e.g. 41 10 42 is sent as 41 10 10 42.
-                if (bytesToSend[i] == 0x10)
+                if (bytesToSend[i] == (byte)CHARCODES.DLE)
                 {
-                    ResultingBytes.Add((byte)0x10);
+                    ResultingBytes.Add((byte)CHARCODES.DLE);
                 }
             }
 
@@ -100,8 +100,8 @@ namespace Ixmebex.Communication
             }
 
             //End of frame
-            ResultingBytes.Add((byte)0x10);
-            ResultingBytes.Add((byte)0x03);
+            ResultingBytes.Add((byte)CHARCODES.DLE);
+            ResultingBytes.Add((byte)CHARCODES.ETX);
 
             return ResultingBytes;
         }
@@ -113,11 +113,11 @@ namespace Ixmebex.Communication
             byte[] BeginChars = new byte[2];
             byte[] EndChars = new byte[2];
 
-            BeginChars[0] = 0x10;
-            BeginChars[1] = 0x02; //STX
+            BeginChars[0] = (byte)CHARCODES.DLE;
+            BeginChars[1] = (byte)CHARCODES.STX; //STX
 
-            EndChars[0] = 0x10;
-            EndChars[1] = 0x03; //ETX
+            EndChars[0] = (byte)CHARCODES.DLE;
+            EndChars[1] = (byte)CHARCODES.ETX; //ETX
 
             if (bAddChecksum)
             {
@@ -146,11 +146,11 @@ namespace Ixmebex.Communication
             byte[] BeginChars = new byte[2];
             byte[] EndChars = new byte[2];
 
-            BeginChars[0] = 0x10;
-            BeginChars[1] = 0x02; //STX
+            BeginChars[0] = (byte)CHARCODES.DLE;
+            BeginChars[1] = (byte)CHARCODES.STX; //STX
 
-            EndChars[0] = 0x10;
-            EndChars[1] = 0x03; //ETX
+            EndChars[0] = (byte)CHARCODES.DLE;
+            EndChars[1] = (byte)CHARCODES.ETX; //ETX
 
             if (bAddChecksum)
             {
@@ -188,14 +188,14 @@ namespace Ixmebex.Communication
             {
                 for (int i = 0; i < RXData.Length; i++)
                 {
-                    if (m_LastDataByte.Data == 0x10)
+                    if (m_LastDataByte.Data == (byte)CHARCODES.DLE)
                     {
                         switch (RXData[i].Data)
                         {
 
                             // A second start before an end throws away the partial frame and
                             // starts again.
-                            case (byte)0x02:
+                            case (byte)CHARCODES.STX:
                                 if (m_bFoundStart)
                                 {
                                     m_DataByteBuilder.Clear();
@@ -207,13 +207,13 @@ namespace Ixmebex.Communication
                                 m_StartTime = m_LastDataByte.TimeStamp;
                                 break;
                             // DLE DLE inside a frame yields a single data DLE.
-                            case (byte)0x10:
+                            case (byte)CHARCODES.DLE:
                                 if (m_bFoundStart)
                                 {
                                     m_DataByteBuilder.Add(RXData[i]);
                                 }
                                 break;
-                            case (byte)0x03:
+                            case (byte)CHARCODES.ETX:
                                 if (m_bFoundStart)
                                 {
                                     m_bFoundStart = false;
@@ -243,7 +243,7 @@ namespace Ixmebex.Communication
                     }
                     else
                     {
-                        if (RXData[i].Data == 0x10)
+                        if (RXData[i].Data == (byte)CHARCODES.DLE)
                         {
                             m_LastDataByte = RXData[i];
                         }
