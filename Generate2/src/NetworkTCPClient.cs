@@ -23,9 +23,9 @@ namespace Generate2
         /// Pending timed sends. Only touched under m_Lock by the add path, by Disconnect, which
         /// clears it, and by the timer tick, which removes each entry once it has run.
         /// </summary>
-        private readonly List<ScheduledData> m_SheduledData = new List<ScheduledData>();
+        private readonly List<ScheduledData> m_ScheduledData = new List<ScheduledData>();
         /// <summary>
-        /// Scratch list reused on every tick so that items are not removed from m_SheduledData
+        /// Scratch list reused on every tick so that items are not removed from m_ScheduledData
         /// while it is being enumerated.
         /// </summary>
         private readonly List<ScheduledData> RemoveList = new List<ScheduledData>();
@@ -77,7 +77,7 @@ namespace Generate2
             m_TXScheduler.Stop();
             lock (m_Lock)
             {
-                m_SheduledData.Clear();
+                m_ScheduledData.Clear();
             }
             if (m_tcpClient != null)
             {
@@ -115,7 +115,7 @@ namespace Generate2
                         if (TransmissionTime != InstrumentTime.MinValue && TransmissionTime.Originator == 1L)
                         {
                             // Wait for any previous to occur
-                            if (m_SheduledData.Count > 0)
+                            if (m_ScheduledData.Count > 0)
                                 m_ScheduledCommsEvent.WaitOne(10000);
 
                             // Only one scheduler
@@ -124,7 +124,7 @@ namespace Generate2
 
                             lock (m_Lock)
                             {
-                                m_SheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
+                                m_ScheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
                             }
                         }
                         else
@@ -149,7 +149,7 @@ namespace Generate2
         public bool Transmit(byte[] Bytes)
         {
             // The timer callback, which holds m_Lock and alone sets the event, does not wait.
-            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
+            if (m_ScheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
                 m_ScheduledCommsEvent.WaitOne(10000);
 
             bool bGoodTX = false;
@@ -181,7 +181,7 @@ namespace Generate2
                 lock (m_Lock)
                 {
                     PCInstrumentTime now = PCInstrumentTime.Now;
-                    foreach (ScheduledData scheduledData in m_SheduledData)
+                    foreach (ScheduledData scheduledData in m_ScheduledData)
                     {
                         if (now >= (scheduledData.TransmissionTime - TimeSpan.FromTicks(100L)))
                         {
@@ -191,7 +191,7 @@ namespace Generate2
                     }
 
                     foreach (ScheduledData scheduledData in RemoveList)
-                        m_SheduledData.Remove(scheduledData);
+                        m_ScheduledData.Remove(scheduledData);
                     RemoveList.Clear();
 
                     // Signalled on every tick, whether or not anything was sent, which releases

@@ -25,7 +25,7 @@ namespace Generate2
 
         private readonly Multimedia.Timer m_TXScheduler = new Multimedia.Timer();	// TX timing
         private readonly object m_Lock = new object();	// Thread locking
-        private readonly List<ScheduledData> m_SheduledData = new List<ScheduledData>();
+        private readonly List<ScheduledData> m_ScheduledData = new List<ScheduledData>();
         private readonly List<ScheduledData> RemoveList = new List<ScheduledData>();
 
         private AutoResetEvent m_ScheduledCommsEvent = new AutoResetEvent(false);
@@ -64,7 +64,7 @@ namespace Generate2
             m_TXScheduler.Stop();
             lock (m_Lock)
             {
-                m_SheduledData.Clear();
+                m_ScheduledData.Clear();
             }
             if (m_tcpListener != null)
             {
@@ -117,7 +117,7 @@ namespace Generate2
                     if (TransmissionTime != InstrumentTime.MinValue && TransmissionTime.Originator == 1L)
                     {
                         // Wait for any previous to occur
-                        if (m_SheduledData.Count > 0)
+                        if (m_ScheduledData.Count > 0)
                             m_ScheduledCommsEvent.WaitOne(10000);
 
                         // Only one scheduler
@@ -126,7 +126,7 @@ namespace Generate2
 
                         lock (m_Lock)
                         {
-                            m_SheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
+                            m_ScheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
                         }
                     }
                     else
@@ -151,7 +151,7 @@ namespace Generate2
         public bool Transmit(byte[] Bytes)
         {
             // The timer callback, which holds m_Lock and alone sets the event, does not wait.
-            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
+            if (m_ScheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
                 m_ScheduledCommsEvent.WaitOne(10000);
 
             bool bGoodTX = false;
@@ -213,7 +213,7 @@ namespace Generate2
                 lock (m_Lock)
                 {
                     PCInstrumentTime now = PCInstrumentTime.Now;
-                    foreach (ScheduledData scheduledData in m_SheduledData)
+                    foreach (ScheduledData scheduledData in m_ScheduledData)
                     {
                         if (now >= (scheduledData.TransmissionTime - TimeSpan.FromTicks(100L)))
                         {
@@ -223,7 +223,7 @@ namespace Generate2
                     }
 
                     foreach (ScheduledData scheduledData in RemoveList)
-                        m_SheduledData.Remove(scheduledData);
+                        m_ScheduledData.Remove(scheduledData);
                     RemoveList.Clear();
 
                     m_ScheduledCommsEvent.Set();

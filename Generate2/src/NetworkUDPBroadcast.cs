@@ -20,7 +20,7 @@ namespace Generate2
 
         private readonly Multimedia.Timer m_TXScheduler = new Multimedia.Timer();	// TX timing
         private readonly object m_Lock = new object();
-        private readonly List<ScheduledData> m_SheduledData = new List<ScheduledData>();
+        private readonly List<ScheduledData> m_ScheduledData = new List<ScheduledData>();
         private readonly List<ScheduledData> RemoveList = new List<ScheduledData>();
 
         private AutoResetEvent m_ScheduledCommsEvent = new AutoResetEvent(false);
@@ -61,7 +61,7 @@ namespace Generate2
             m_TXScheduler.Stop();
             lock (m_Lock)
             {
-                m_SheduledData.Clear();
+                m_ScheduledData.Clear();
             }
             if (m_udpClient != null)
             {
@@ -95,7 +95,7 @@ namespace Generate2
                     if (TransmissionTime != InstrumentTime.MinValue && TransmissionTime.Originator == 1L)
                     {
                         // Wait for any previous to occur
-                        if (m_SheduledData.Count > 0)
+                        if (m_ScheduledData.Count > 0)
                             m_ScheduledCommsEvent.WaitOne(10000);
 
                         // Only one scheduler
@@ -104,7 +104,7 @@ namespace Generate2
 
                         lock (m_Lock)
                         {
-                            m_SheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
+                            m_ScheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
                         }
                     }
                     else
@@ -128,7 +128,7 @@ namespace Generate2
         public bool Transmit(byte[] Bytes)
         {
             // The timer callback, which holds m_Lock and alone sets the event, does not wait.
-            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
+            if (m_ScheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
                 m_ScheduledCommsEvent.WaitOne(10000);
 
             bool bGoodTX = false;
@@ -161,7 +161,7 @@ namespace Generate2
                 lock (m_Lock)
                 {
                     PCInstrumentTime now = PCInstrumentTime.Now;
-                    foreach (ScheduledData scheduledData in m_SheduledData)
+                    foreach (ScheduledData scheduledData in m_ScheduledData)
                     {
                         if (now >= (scheduledData.TransmissionTime - TimeSpan.FromTicks(100L)))
                         {
@@ -171,7 +171,7 @@ namespace Generate2
                     }
 
                     foreach (ScheduledData scheduledData in RemoveList)
-                        m_SheduledData.Remove(scheduledData);
+                        m_ScheduledData.Remove(scheduledData);
                     RemoveList.Clear();
 
                     m_ScheduledCommsEvent.Set();

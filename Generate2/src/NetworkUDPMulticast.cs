@@ -22,7 +22,7 @@ namespace Generate2
         // New scheduling xmitter
         private Multimedia.Timer m_TXScheduler = new Multimedia.Timer();
         private object m_Lock = new object();
-        private List<ScheduledData> m_SheduledData = new List<ScheduledData>();
+        private List<ScheduledData> m_ScheduledData = new List<ScheduledData>();
         private List<ScheduledData> RemoveList = new List<ScheduledData>();
         private AutoResetEvent m_ScheduledCommsEvent = new AutoResetEvent(false);
 
@@ -78,7 +78,7 @@ namespace Generate2
             m_TXScheduler.Stop();
             lock (m_Lock)
             {
-                m_SheduledData.Clear();
+                m_ScheduledData.Clear();
             }
             if (m_udpClient != null)
             {
@@ -115,7 +115,7 @@ namespace Generate2
                     if (TransmissionTime != InstrumentTime.MinValue && TransmissionTime.Originator == 1L)
                     {
                         // If already messages shceduled then wait
-                        if (m_SheduledData.Count > 0)
+                        if (m_ScheduledData.Count > 0)
                         {
                             // Waits for the scheduler to finish a tick, at most 10 seconds; on
                             // timeout the message is queued anyway.
@@ -129,7 +129,7 @@ namespace Generate2
                         {
                             // The cast expects the instrument time to be a PCInstrumentTime and
                             // throws if it is any other kind.
-                            m_SheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
+                            m_ScheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
                         }
 
                     }
@@ -158,7 +158,7 @@ namespace Generate2
             // Count is read without m_Lock, so the wait follows whatever count is seen at the
             // moment. The timer callback, which holds m_Lock and alone sets the event, does not
             // wait.
-            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
+            if (m_ScheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
             {
                 m_ScheduledCommsEvent.WaitOne(10000);
             }
@@ -441,7 +441,7 @@ namespace Generate2
                     // Send any messages needed. 
                     PCInstrumentTime pcNow = PCInstrumentTime.Now;
 
-                    foreach (ScheduledData data in m_SheduledData)
+                    foreach (ScheduledData data in m_ScheduledData)
                     {
                         // Sends up to 100 ticks early. At 10,000 ticks per ms, 100 ticks is 10 µs,
                         // which is well under the 1 ms timer period.
@@ -457,7 +457,7 @@ namespace Generate2
                     // Remove any message which has been sent.
                     foreach (ScheduledData data in RemoveList)
                     {
-                        m_SheduledData.Remove(data);
+                        m_ScheduledData.Remove(data);
                     }
                     RemoveList.Clear();
 

@@ -21,7 +21,7 @@ namespace Generate2
         // New scheduling xmitter
         private Multimedia.Timer m_TXScheduler = new Multimedia.Timer();
         private object m_Lock = new object();
-        private List<ScheduledData> m_SheduledData = new List<ScheduledData>();
+        private List<ScheduledData> m_ScheduledData = new List<ScheduledData>();
         private List<ScheduledData> RemoveList = new List<ScheduledData>();
         private AutoResetEvent m_ScheduledCommsEvent = new AutoResetEvent(false);
 
@@ -75,7 +75,7 @@ namespace Generate2
             m_TXScheduler.Stop();
             lock (m_Lock)
             {
-                m_SheduledData.Clear();
+                m_ScheduledData.Clear();
             }
             if (m_udpClient != null)
             {
@@ -109,7 +109,7 @@ namespace Generate2
                     if (TransmissionTime != InstrumentTime.MinValue && TransmissionTime.Originator == 1L)
                     {
                         // If already messages shceduled then wait
-                        if (m_SheduledData.Count > 0)
+                        if (m_ScheduledData.Count > 0)
                         {
                             // Waits for a scheduler tick, at most 10 seconds; on timeout the
                             // message is queued anyway.
@@ -123,7 +123,7 @@ namespace Generate2
                         {
                             // The cast expects a PCInstrumentTime and throws if the time is any
                             // other kind.
-                            m_SheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
+                            m_ScheduledData.Add(new ScheduledData((PCInstrumentTime)TransmissionTime, DataToWrite, this));
                         }
 
                     }
@@ -152,7 +152,7 @@ namespace Generate2
             // Count is read without m_Lock, so the wait follows whatever count is seen at the
             // moment. The timer callback, which holds m_Lock and alone sets the event, does not
             // wait.
-            if (m_SheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
+            if (m_ScheduledData.Count > 0 && !Monitor.IsEntered(m_Lock))
             {
                 m_ScheduledCommsEvent.WaitOne(10000);
             }
@@ -436,7 +436,7 @@ namespace Generate2
                     // Send any messages needed. 
                     PCInstrumentTime pcNow = PCInstrumentTime.Now;
 
-                    foreach (ScheduledData data in m_SheduledData)
+                    foreach (ScheduledData data in m_ScheduledData)
                     {
                         // Sends up to 100 ticks early, which is 10 µs and well under the 1 ms
                         // timer period.
@@ -452,7 +452,7 @@ namespace Generate2
                     // Remove any message which has been sent.
                     foreach (ScheduledData data in RemoveList)
                     {
-                        m_SheduledData.Remove(data);
+                        m_ScheduledData.Remove(data);
                     }
                     RemoveList.Clear();
 
