@@ -7,7 +7,7 @@ namespace Generate2
 {
     public class GenerateTimeProvider : ITimeProvider
     {
-        private long m_LastestDifference = Int64.MinValue;
+        private long m_LatestDifference = Int64.MinValue;
         private PCInstrumentTime m_LatestNSHUpdate = PCInstrumentTime.MinValue;
         private InstrumentTime m_LatestNSHTime = InstrumentTime.MaxValue;
         private long m_NSHtoUTCoffset = Int64.MinValue;
@@ -56,14 +56,14 @@ namespace Generate2
             }
         }
 
-        private static long MulDiv64(long Operant, long Multiplier, long Divisor)
+        private static long MulDiv64(long Operand, long Multiplier, long Divisor)
         {
-            BigInteger operant = Operant;
+            BigInteger operand = Operand;
             BigInteger multiplier = Multiplier;
             BigInteger divisor = Divisor;
             // The cast throws OverflowException if the scaled result does not fit in a long, and a
             // zero divisor throws DivideByZeroException.
-            return (long)((operant * multiplier) / divisor);
+            return (long)((operand * multiplier) / divisor);
         }
 
         /// <summary>
@@ -176,7 +176,7 @@ namespace Generate2
         {
             m_LatestNSHUpdate = PCInstrumentTime.Now;
             // Positive when the PC clock is ahead of the instrument clock, in 100 ns ticks.
-            m_LastestDifference = m_LatestNSHUpdate.Ticks - instrumentTime.Ticks;
+            m_LatestDifference = m_LatestNSHUpdate.Ticks - instrumentTime.Ticks;
             // The offset is only recomputed when instrument time goes backwards, which includes
             // the first update because the last time starts at MaxValue.
             if (instrumentTime < m_LatestNSHTime)
@@ -197,7 +197,7 @@ namespace Generate2
         {
             get
             {
-                return m_LastestDifference;
+                return m_LatestDifference;
             }
         }
         public PCInstrumentTime LatestNSHUpdate
