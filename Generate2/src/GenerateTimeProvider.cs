@@ -51,8 +51,7 @@ namespace Generate2
                 QueryPerformanceCounter(out performanceCount);
                 // Elapsed time since type initialisation in 100 ns ticks, so Now starts near zero
                 // rather than at the counter's raw value.
-                var n = MulDiv64(performanceCount, 10000000, m_nFrequencyReference) - m_nRefQPCTicks;
-                return new PCInstrumentTime(n);
+                return new PCInstrumentTime(MulDiv64(performanceCount, 10000000, m_nFrequencyReference) - m_nRefQPCTicks);
             }
         }
 
