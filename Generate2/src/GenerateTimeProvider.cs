@@ -38,7 +38,7 @@ namespace Generate2
                 // Counter ticks are scaled to 100 ns units so they match DateTime ticks;
                 // BigInteger keeps the product exact, e.g. 3,000,000,000 counts at 10 MHz gives
                 // 3,000,000,000 ticks (300 s) without overflowing long.
-                m_nRefQPCTicks = MulDiv64(performanceCount, 10000000, m_nFrequencyReference);
+                m_nRefQPCTicks = MulDiv64(performanceCount, TimeSpan.TicksPerSecond, m_nFrequencyReference);
                 m_nRefUTCTicks = utcTicks;
             }
         }
@@ -51,7 +51,7 @@ namespace Generate2
                 QueryPerformanceCounter(out performanceCount);
                 // Elapsed time since type initialisation in 100 ns ticks, so Now starts near zero
                 // rather than at the counter's raw value.
-                return new PCInstrumentTime(MulDiv64(performanceCount, 10000000, m_nFrequencyReference) - m_nRefQPCTicks);
+                return new PCInstrumentTime(MulDiv64(performanceCount, TimeSpan.TicksPerSecond, m_nFrequencyReference) - m_nRefQPCTicks);
             }
         }
 
@@ -182,7 +182,7 @@ namespace Generate2
             {
                 // The offset is truncated to whole seconds, e.g. a difference of 25,000,000 ticks
                 // (2.5 s) becomes 20,000,000.
-                m_NSHtoUTCoffset = ((DateTime.UtcNow.Ticks - instrumentTime.Ticks) / 10000000) * 10000000;
+                m_NSHtoUTCoffset = ((DateTime.UtcNow.Ticks - instrumentTime.Ticks) / TimeSpan.TicksPerSecond) * TimeSpan.TicksPerSecond;
             }
             m_LatestNSHTime = instrumentTime;
         }
