@@ -162,7 +162,7 @@ namespace Generate2
 		/// </summary>
 		public void ReceiveData(byte[] dataReceived)
 		{
-			char[] recordSeperator = { '\n' };
+			char[] recordSeparator = { '\n' };
 
 			m_sDataBuffer += Encoding.ASCII.GetString(dataReceived);
 
@@ -174,7 +174,7 @@ namespace Generate2
 				string processBuffer = m_sDataBuffer.Substring(0, nLastIndex);
 				m_sDataBuffer = m_sDataBuffer.Substring(nLastIndex+1);
 
-				string[] records = processBuffer.Split(recordSeperator, StringSplitOptions.RemoveEmptyEntries);
+				string[] records = processBuffer.Split(recordSeparator, StringSplitOptions.RemoveEmptyEntries);
 
 				if( records != null && records.Length > 0)
 				{
@@ -182,15 +182,15 @@ namespace Generate2
 					{
 						// Records that do not match are skipped. When several match in one call,
 						// only the last one's values are kept.
-						Match m_TSSDataMatcher = m_SON2Parser.Match(record);
-						if( m_TSSDataMatcher.Length > 0)
+						Match son2Match = m_SON2Parser.Match(record);
+						if( son2Match.Length > 0)
 						{
 							// Each angle field is six digits in thousandths of a degree, with an
 							// optional leading minus or space. For example, "-012345" gives
 							// -12.345 and " 001500" gives 1.5.
-							m_dLastPitch =  double.Parse( m_TSSDataMatcher.Groups["Pitch"].Value)/1000.0d;
-							m_dLastRoll =  double.Parse( m_TSSDataMatcher.Groups["Roll"].Value)/1000.0d;
-							m_dLastHeading = double.Parse( m_TSSDataMatcher.Groups["Heading"].Value)/1000.0d;
+							m_dLastPitch =  double.Parse( son2Match.Groups["Pitch"].Value)/1000.0d;
+							m_dLastRoll =  double.Parse( son2Match.Groups["Roll"].Value)/1000.0d;
+							m_dLastHeading = double.Parse( son2Match.Groups["Heading"].Value)/1000.0d;
 						}
 					}
 				}
