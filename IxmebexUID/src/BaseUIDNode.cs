@@ -624,14 +624,14 @@ namespace Ixmebex.UID
             // The map is searched only while a root exists; before that, only Orphans are checked.
             // AddNode calls this with the write lock held, so EnterRead here is a nested entry.
             bool r_bFoundInTree = false;
-            bool r_bFoundInOrhans = false;
+            bool r_bFoundInOrphans = false;
             using (TreeLock.EnterRead())
             {
                 for (int i = 0; i < m_Orphans.Count; ++i)
                 {
                     if (m_Orphans[i].TreeNodeUID == treeNodeUID)
                     {
-                        r_bFoundInOrhans = true;
+                        r_bFoundInOrphans = true;
                         break;
                     }
                 }
@@ -644,7 +644,7 @@ namespace Ixmebex.UID
                 }
                 // SONAR-1174 end
             }
-            return (r_bFoundInTree || r_bFoundInOrhans);
+            return (r_bFoundInTree || r_bFoundInOrphans);
 
         }
         //---------------------------------------------------------------------
