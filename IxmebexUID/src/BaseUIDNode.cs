@@ -167,7 +167,7 @@ namespace Ixmebex.UID
             if (!(obj is BaseUIDNode))
             { return false; }
 
-            if (ReferenceEquals(obj as BaseUIDNode, this))
+            if (ReferenceEquals(obj, this))
             { return true; }
 
             // Equality rests on TreeNodeUID alone, so two different node objects with the same UID
