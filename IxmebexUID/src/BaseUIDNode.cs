@@ -855,9 +855,7 @@ namespace Ixmebex.UID
 
                     // A name match on the root still searches all of its children, as the helper
                     // below does for every node.
-                    List<BaseUIDNode> found = FindNodesByName(Root.ChildUIDNodesInternal, name);
-
-                    result.AddRange(found);
+                    result.AddRange(FindNodesByName(Root.ChildUIDNodesInternal, name));
                 }
             }
 
@@ -886,8 +884,7 @@ namespace Ixmebex.UID
                     {
                         result.Add(childUIDNode);
                     }
-                    List<BaseUIDNode> found = FindNodesByName(childUIDNode.ChildUIDNodesInternal, name);
-                    result.AddRange(found);
+                    result.AddRange(FindNodesByName(childUIDNode.ChildUIDNodesInternal, name));
                 }
             }
 
@@ -915,8 +912,7 @@ namespace Ixmebex.UID
                         result.Add(Root);
                     }
 
-                    List<BaseUIDNode> found = FindNodesByType(Root.ChildUIDNodesInternal, type);
-                    result.AddRange(found);
+                    result.AddRange(FindNodesByType(Root.ChildUIDNodesInternal, type));
                 }
             }
 
@@ -944,8 +940,7 @@ namespace Ixmebex.UID
                     {
                         result.Add(childUIDNode);
                     }
-                    List<BaseUIDNode> found = FindNodesByType(childUIDNode.ChildUIDNodesInternal, type);
-                    result.AddRange(found);
+                    result.AddRange(FindNodesByType(childUIDNode.ChildUIDNodesInternal, type));
                 }
             }
 
@@ -976,8 +971,7 @@ namespace Ixmebex.UID
                         result.Add(Root);
                     }
 
-                    List<BaseUIDNode> found = FindNodesByTreeUIDType(Root.ChildUIDNodesInternal, type);
-                    result.AddRange(found);
+                    result.AddRange(FindNodesByTreeUIDType(Root.ChildUIDNodesInternal, type));
                 }
             }
 
@@ -1005,8 +999,7 @@ namespace Ixmebex.UID
                     {
                         result.Add(childUIDNode);
                     }
-                    List<BaseUIDNode> found = FindNodesByTreeUIDType(childUIDNode.ChildUIDNodesInternal, type);
-                    result.AddRange(found);
+                    result.AddRange(FindNodesByTreeUIDType(childUIDNode.ChildUIDNodesInternal, type));
                 }
             }
 
