@@ -23,11 +23,11 @@ namespace Ixmebex
             NoUI = false;
 
             //Process Environment Command Line Arguments
-            List<String> a = new List<string>(Environment.GetCommandLineArgs());
+            List<String> commandLineArgs = new List<string>(Environment.GetCommandLineArgs());
             // GetCommandLineArgs puts the executable path first, so it is dropped to leave only
             // the options.
-            a.RemoveAt(0); //First item is our application     
-            EnvironmentCommandLineArgs = a.ToArray();
+            commandLineArgs.RemoveAt(0); //First item is our application     
+            EnvironmentCommandLineArgs = commandLineArgs.ToArray();
 
             EnvironmentCommandLine = String.Empty;
    
@@ -141,13 +141,13 @@ namespace Ixmebex
         //change this code to add new id=tokens 
         public String GetHelpString()
         {                                
-            string a = System.IO.Path.GetFileNameWithoutExtension(Assembly.GetCallingAssembly().Location);
+            string applicationName = System.IO.Path.GetFileNameWithoutExtension(Assembly.GetCallingAssembly().Location);
 
             // Only appType is listed, even though the parser also accepts forceNewJob,
             // dontUseClickThroughMenus and noUI.
             return (String.Format(
                 "{0}  [/appType:<applicationName>\n",
-                a
+                applicationName
                 ));
         }
 
