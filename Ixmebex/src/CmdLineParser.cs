@@ -45,11 +45,11 @@ namespace Ixmebex
 
                 //If we're a hosted build (running inside VC) we have the opportunity to look for a file containg extra command line
                 //arguments (As you can't use the Project ProductSettings to provide VC with comand line arguments)
-                bool weAreaHostedDebuggingApplication = currentApplicationFileName.EndsWith("vshost.exe");
+                bool weAreAHostedDebuggingApplication = currentApplicationFileName.EndsWith("vshost.exe");
 
                 // Outside a host whose name ends in "vshost.exe" the debug args keep their empty
                 // default, so the environment args are used.
-                if (weAreaHostedDebuggingApplication)
+                if (weAreAHostedDebuggingApplication)
                 {
                     //Look on the root directory for the a file containg comand lines 
                     String debugCommandLineArgsFile = "C:\\AllDeNovoProcessesCmdLine.txt";
