@@ -39,7 +39,7 @@ namespace Ixmebex.Time
         /// Note that this should only be called from the System that is indicated as being the originator for the request timeOriginUID.
         /// </summary>
         /// <param name="commonTime">The CommonTime to convert</param>
-        /// <param name="timeOriginUID">The timeOriginator that timestamps for the InstrumentTime that is to be Ret5ed</param>
+        /// <param name="timeOriginUID">The timeOriginator that timestamps for the InstrumentTime that is to be returned</param>
         /// <returns>The InstrumentTime if there is a mapping or InstrumentTime.Invalid if this system has no information about the timeOriginator</returns>
         public InstrumentTime ConvertToInstrumentTime(CommonTime commonTime, long timeOriginUID)
         {

@@ -1,6 +1,6 @@
 /*
  * Stand-in for Windows' kernel32.dll under Mono on Linux: the three functions that PCSystemTime
- * (006) and GenerateTimeProvider (002) import. The performance counter is the real monotonic
+ * (IxmebexTime) and GenerateTimeProvider (Generate2) import. The performance counter is the real monotonic
  * clock in nanoseconds; SetSystemTime never changes this machine's clock and reports failure,
  * as Windows does without the privilege to set the time.
  * Build: gcc -shared -fPIC -o libKernel32.so stubs/kernel32/kernel32.c
