@@ -146,7 +146,7 @@ namespace Generate2
                 // FindStringExact compares against each item's display text, so ToDescription must
                 // yield that same text. If the saved type is not in this list, item 0 stays
                 // selected.
-                int index = m_ConnectionTypeCombo.FindStringExact(((eNetworkType)m_telegramConfiguration.networkSettings.NetworkType).ToDescription());
+                int index = m_ConnectionTypeCombo.FindStringExact(m_telegramConfiguration.networkSettings.NetworkType.ToDescription());
                 if (index > -1)
                 {
                     m_ConnectionTypeCombo.SelectedIndex = index;

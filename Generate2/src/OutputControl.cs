@@ -195,7 +195,7 @@ namespace Generate2
             // Three controllers share one time provider. The NSH one is registered under its own
             // UID so it can be fetched back below.
             m_communication.AddController(ControllerType.GENERATE, new DeviceUID());        // For locally connected devices such as Serial Port and Triggers
-            m_communication.AddController(ControllerType.NSH,      (DeviceUID)uid);         // For networked devices with more than one UDP/TCP port
+            m_communication.AddController(ControllerType.NSH,      uid);                    // For networked devices with more than one UDP/TCP port
             m_communication.AddController(ControllerType.TCP,      new DeviceUID());        // For single port TCP stream input
             m_nsh = m_communication.GetCommunicatonsController(uid) as INavigationController;
             // Without a navigation controller no timer is created and no connection is attempted.

@@ -156,7 +156,7 @@ namespace Generate2
         {
             bool success = true;
 
-            m_eTelegramTypeId = (TelegramTypes)XMLHelper.LoadEnumAttribute(element, "Type", TelegramTypes.None);
+            m_eTelegramTypeId = XMLHelper.LoadEnumAttribute(element, "Type", TelegramTypes.None);
             m_dTelegramRate = XMLHelper.LoadAttribute(element, "TelegramRate", 5.0);
             m_dAmplitudeOffset = XMLHelper.LoadAttribute(element, "AmplitudeOffset", 0.0);
             m_dAmplitudeJitter = XMLHelper.LoadAttribute(element, "AmplitudeJitter", 0.0);
