@@ -211,8 +211,7 @@ namespace Generate2
         {
             // Reset before the switch so that only Multicast shows "Multicast IP".
             m_lblDestIP.Text = "Remote IP";
-            eNetworkType pType = (eNetworkType)m_ConnectionTypeCombo.SelectedItem;
-            switch (pType)
+            switch ((eNetworkType)m_ConnectionTypeCombo.SelectedItem)
             {
                 case eNetworkType.Client:
                     m_RemoteIP.Enabled = true;

@@ -555,23 +555,19 @@ namespace Generate2
                 switch (e.Column)
                 {
                     case (int)eColumnHeadings.RATE:
-                        decimal value = numEdit.Value;
                         // The value is read back from the config into the editor, so the cell
                         // shows what the config holds.
-                        config.TelegramRate = Convert.ToDouble(value);
+                        config.TelegramRate = Convert.ToDouble(numEdit.Value);
                         numEdit.Value = Convert.ToDecimal(config.TelegramRate);
                         break;
                     case (int)eColumnHeadings.AMP_OFFSET:
-                        decimal value1 = numEdit.Value;
-                        config.AmplitudeOffset = Convert.ToDouble(value1);
+                        config.AmplitudeOffset = Convert.ToDouble(numEdit.Value);
                         break;
                     case (int)eColumnHeadings.AMP_JITTER:
-                        decimal value2 = numEdit.Value;
-                        config.AmplitudeJitter = Convert.ToDouble(value2);
+                        config.AmplitudeJitter = Convert.ToDouble(numEdit.Value);
                         break;
                     case (int)eColumnHeadings.LATENCY:
-                        decimal value3 = numEdit.Value;
-                        config.Latency = Convert.ToDouble(value3);
+                        config.Latency = Convert.ToDouble(numEdit.Value);
                         break;
                     default:
                         break;

@@ -43,8 +43,7 @@ namespace Generate2
             // Defaults to the first port, then switches to the configured port name when that name
             // is listed.
             m_TriggerCombo.SelectedIndex = m_TriggerCombo.Items.Count > 0 ? 0 : -1;
-            string selectString = m_telegramConfiguration.serialSettings?.PortName;
-            int foundIndex = m_TriggerCombo.FindStringExact(selectString);
+            int foundIndex = m_TriggerCombo.FindStringExact(m_telegramConfiguration.serialSettings?.PortName);
             if (foundIndex > -1)
             {
                 m_TriggerCombo.SelectedIndex = foundIndex;
