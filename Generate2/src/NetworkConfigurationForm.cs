@@ -187,7 +187,7 @@ namespace Generate2
             }
 
             // Port 0 passes this range check.
-            if (portNumber < 0 || portNumber > 65535)
+            if (portNumber < IPEndPoint.MinPort || portNumber > IPEndPoint.MaxPort)
             {
                 MessageBox.Show("Port number not in valid range");
                 return;

@@ -479,7 +479,7 @@ namespace Generate2
                             config.Id = type;
                             // Cell 1 is the Settings button. It is enabled only for types that
                             // have a settings form.
-                            row.Cells[1].Enabled = m_TelegramSettingForms.ContainsKey(type);
+                            row.Cells[(int)eColumnHeadings.SETTINGS].Enabled = m_TelegramSettingForms.ContainsKey(type);
                         }
                     }
                     e.Cancel = true;

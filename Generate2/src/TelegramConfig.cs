@@ -255,7 +255,7 @@ namespace Generate2
                 PCInstrumentTime now = PCInstrumentTime.Now;
                 // The period is in 100 ns ticks, so 10e6 ticks make one second. At 5 Hz the period
                 // is 2,000,000 ticks.
-                long period = (long)(10e6 / m_dTelegramRate);
+                long period = (long)(TimeSpan.TicksPerSecond / m_dTelegramRate);
                 TimeSpan propogationTime = TimeSpan.FromMilliseconds(100);
                 long thisOriginator = m_timeProvider.LatestNSHTime.Originator;
                 // Converts PC time into the instrument's time base using the latest measured
