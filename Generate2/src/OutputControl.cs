@@ -402,11 +402,11 @@ namespace Generate2
         /// </summary>
         private void table1_BeginEditing(object sender, CellEditEventArgs e)
         {
-            ComboBoxCellEditor coboEdit = e.Editor as ComboBoxCellEditor;
+            ComboBoxCellEditor comboEdit = e.Editor as ComboBoxCellEditor;
             XPTable.Models.Row row = tableModel1.Rows[e.Row];
             TelegramConfig config = row.Tag as TelegramConfig;
 
-            if (coboEdit == null)
+            if (comboEdit == null)
                 return;
 
             // Determine the column and tweak the settings as required
@@ -485,17 +485,17 @@ namespace Generate2
                     e.Cancel = true;
                     break;
                 case (int)eColumnHeadings.PORT:
-                    coboEdit.Items.Clear();
-                    coboEdit.Items.Add("None");
-                    coboEdit.Items.Add("Serial");
-                    coboEdit.Items.Add("Trigger");
-                    coboEdit.Items.Add("TCP");
-                    coboEdit.Items.Add("UDP");
+                    comboEdit.Items.Clear();
+                    comboEdit.Items.Add("None");
+                    comboEdit.Items.Add("Serial");
+                    comboEdit.Items.Add("Trigger");
+                    comboEdit.Items.Add("TCP");
+                    comboEdit.Items.Add("UDP");
                     // Allows all five port choices to show without scrolling.
-                    coboEdit.MaxDropDownItems = 20;
+                    comboEdit.MaxDropDownItems = 20;
                     break;
                 case (int)eColumnHeadings.PORTSETTINGS:
-                    coboEdit.Items.Clear();
+                    comboEdit.Items.Clear();
                     // Opens the dialog for the port type currently in the Port cell. The summary
                     // text changes only if the dialog reports that setup finished.
                     if (DisplayConfigurationPage(row.Cells[(int)eColumnHeadings.PORT].Text, config))
@@ -511,34 +511,34 @@ namespace Generate2
 
         private void table1_EditingStopped(object sender, CellEditEventArgs e)
         {
-            ComboBoxCellEditor coboEdit = e.Editor as ComboBoxCellEditor;
+            ComboBoxCellEditor comboEdit = e.Editor as ComboBoxCellEditor;
             NumberCellEditor numEdit = e.Editor as NumberCellEditor;
             XPTable.Models.Row row = e.Cell.Row;
             TelegramConfig config = row.Tag as TelegramConfig;
             // The same port as last time needs no reconfiguration, so the dialog is not shown
             // again.
-            if (e.Column == (int)eColumnHeadings.PORT && m_prevRowSelection.ContainsKey(row) && m_prevRowSelection[row] == coboEdit.SelectedIndex)
+            if (e.Column == (int)eColumnHeadings.PORT && m_prevRowSelection.ContainsKey(row) && m_prevRowSelection[row] == comboEdit.SelectedIndex)
             {
                 return;
             }
-            if (coboEdit != null && coboEdit.SelectedItem != null)
+            if (comboEdit != null && comboEdit.SelectedItem != null)
             {
                 switch (e.Column)
                 {
                     case (int)eColumnHeadings.PORT:
                         // Choosing "None" releases the current port before the configuration step,
                         // which returns true for "None".
-                        if (coboEdit.SelectedItem.ToString() == "None")
+                        if (comboEdit.SelectedItem.ToString() == "None")
                         {
                             if (config.serialSettings != null)
                                 config.Disconnect(SerialPortUsedElsewhere(config.serialSettings.PortName, config));
                             config.RemovePort();
                         }
-                        if (DisplayConfigurationPage(coboEdit.SelectedItem.ToString(), config))
+                        if (DisplayConfigurationPage(comboEdit.SelectedItem.ToString(), config))
                         {
                             // Remember the choice only once setup succeeded. A cancelled dialog
                             // cancels the edit, so the row is configured again next time.
-                            m_prevRowSelection[row] = coboEdit.SelectedIndex;
+                            m_prevRowSelection[row] = comboEdit.SelectedIndex;
                             row.Cells[(int)eColumnHeadings.PORTSETTINGS].Text = config.Configuration();
                         }
                         else

@@ -256,12 +256,12 @@ namespace Generate2
                 // The period is in 100 ns ticks, so 10e6 ticks make one second. At 5 Hz the period
                 // is 2,000,000 ticks.
                 long period = (long)(TimeSpan.TicksPerSecond / m_dTelegramRate);
-                TimeSpan propogationTime = TimeSpan.FromMilliseconds(100);
+                TimeSpan propagationTime = TimeSpan.FromMilliseconds(100);
                 long thisOriginator = m_timeProvider.LatestNSHTime.Originator;
                 // Converts PC time into the instrument's time base using the latest measured
                 // difference. The 100 ms propagation allowance moves the target ahead, so the next
                 // slot chosen is one that can still be sent in time.
-                InstrumentTime targetStartTime = new InstrumentTime(now.Ticks - m_timeProvider.LatestDifference, thisOriginator) + propogationTime;
+                InstrumentTime targetStartTime = new InstrumentTime(now.Ticks - m_timeProvider.LatestDifference, thisOriginator) + propagationTime;
                 // The latency is taken off before rounding to a period boundary and added back
                 // after it. This keeps the slots on whole-period boundaries shifted by the
                 // latency.
