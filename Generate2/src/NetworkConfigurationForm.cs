@@ -78,7 +78,7 @@ namespace Generate2
             }
             m_AdaptorIP.SelectedIndex = (m_AdaptorIP.Enabled && m_AdaptorIP.Items.Count > 0) ? 0 : -1;
 
-            var ipAdaptor = m_telegramConfiguration.networkSettings?.AdaptorIpAddress.ToString() ?? null;
+            var ipAdaptor = m_telegramConfiguration.networkSettings?.AdaptorIpAddress.ToString();
             if (ipAdaptor != null)
             {
                 foreach (string item in m_AdaptorIP.Items)
