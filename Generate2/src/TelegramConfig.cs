@@ -362,7 +362,7 @@ namespace Generate2
                 change from second to second, we will see odd results when plotting. 
                 */
 
-                byte[] telegram = TelegramGenerator.SendTelegram(m_eTelegramTypeId,  //	telegram type.
+                byte[] telegram = TelegramGenerator.GenerateTelegram(m_eTelegramTypeId,  //	telegram type.
                                                                  aX, aY,  //	x, y.
                                                                  aZ,  //	z/depth.
                                                                  aErr,  //	probability error (horizontal plane)

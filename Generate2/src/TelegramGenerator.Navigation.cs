@@ -41,7 +41,7 @@ namespace Generate2
 
         /// <summary>
         /// The telegram of a DVL, position and navigation, time, custom or replay type, from
-        /// SendTelegram's arguments.
+        /// GenerateTelegram's arguments.
         /// </summary>
         private static byte[] NavigationTelegram(TelegramTypes eType, double dPitch, double dRoll, double dHeading, double dDepth,
             double dWaterDepth, double dLat, double dLong, string sZone, double dEastVel, double dNorthVel, double dDepthVel,

@@ -7,7 +7,7 @@ namespace Generate2
 {
     /// <summary>
     /// Builds the bytes of each telegram type from the simulated values. Each family of formats
-    /// has its own methods; SendTelegram picks by type.
+    /// has its own methods; GenerateTelegram picks by type.
     /// </summary>
     public static partial class TelegramGenerator
     {
@@ -40,7 +40,7 @@ namespace Generate2
         /// degrees, distances in metres (depth positive down), velocities in m/s; timeInMessage
         /// is UTC.
         /// </summary>
-        public static byte[] SendTelegram(TelegramTypes eType, double dPitch, double dRoll, double dHeading, double dDepth,
+        public static byte[] GenerateTelegram(TelegramTypes eType, double dPitch, double dRoll, double dHeading, double dDepth,
             double dWaterDepth, double dLat, double dLong, string sZone, double dEastVel, double dNorthVel, double dDepthVel,
             double dConvergence, double dCMG, double dSpeed, GPSFixQuality gpsQuality, Simulation sim, DateTime timeInMessage,
             TelegramSettings telegramSettings)

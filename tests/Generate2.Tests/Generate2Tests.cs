@@ -813,7 +813,7 @@ namespace Generate2.Tests
         public void NMEATelegramsCarryTheSimulatedValues(TelegramTypes type, string expected)
         {
             // Heading 370.456 deg, depth 2.5 m in 30 m of water, CMG 45 deg at 5 m/s, differential fix.
-            byte[] telegram = TelegramGenerator.SendTelegram(type, 1, 2, 370.456, 2.5, 30, -33.5, 151.25, "56H", 3.5, 3.5, 0, 0, 45, 5,
+            byte[] telegram = TelegramGenerator.GenerateTelegram(type, 1, 2, 370.456, 2.5, 30, -33.5, 151.25, "56H", 3.5, 3.5, 0, 0, 45, 5,
                 GPSFixQuality.DifferentialGPS, null, new DateTime(2024, 3, 5, 12, 34, 56, 789, DateTimeKind.Utc), new TelegramSettings());
             Assert.Equal(expected, Encoding.ASCII.GetString(telegram));
         }

@@ -25,7 +25,7 @@ namespace Generate2.Tests
                 PRDIDNoHeading = true, AHRSSettled = true, PHOCTValidUTC = false, XDEPTHSD = 0.25, TSSSettings = TSSFlags.Custom,
                 TSSStatusChar = 'h', TSSHeadingStatusChar = 'f', JAVADParameters = new JavadParams { PitchRMS = 0.2, ABFixed = false }
             };
-            return TelegramGenerator.SendTelegram(eType, -10.5, 20.25, dHeading, 12.3, 100, 50.5, -1.25, "30U", 0.3, 0.4, -0.5, 0, 90, 2,
+            return TelegramGenerator.GenerateTelegram(eType, -10.5, 20.25, dHeading, 12.3, 100, 50.5, -1.25, "30U", 0.3, 0.4, -0.5, 0, 90, 2,
                 GPSFixQuality.RTKFloat, null, m_time, settings);
         }
 
@@ -67,7 +67,7 @@ namespace Generate2.Tests
         [InlineData(GPSFlags.GGA, "$GPGGA")]
         public void Son2FeedsTheSimulationsLodestarInput(GPSFlags eFlags, string sFollowing)
         {
-            byte[] son2 = TelegramGenerator.SendTelegram(TelegramTypes.SON2_INSNAV, -10.5, 20.25, 359.9996, 12.3, 100, 50.5, -1.25, "30U", 0, 0, 0, 0,
+            byte[] son2 = TelegramGenerator.GenerateTelegram(TelegramTypes.SON2_INSNAV, -10.5, 20.25, 359.9996, 12.3, 100, 50.5, -1.25, "30U", 0, 0, 0, 0,
                 90, 2, GPSFixQuality.RTKFloat, null, m_time, new TelegramSettings { GPSSettings = eFlags });
             string[] lines = Encoding.ASCII.GetString(son2).Split(new[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
             Assert.Equal(":030405678 020250-010500 000000 0", lines[0]);

@@ -17,7 +17,7 @@ namespace Generate2.Tests
         static byte[] Make(TelegramTypes eType, TelegramSettings settings, int nSecond = 5, GPSFixQuality eQuality = GPSFixQuality.RTKFloat,
             double dWaterDepth = 100.5)
         {
-            return TelegramGenerator.SendTelegram(eType, 1.5, -2.25, 370.5, 12.34, dWaterDepth, 0, 3, "31N", 0.3, -0.4, -0.5, 0, 90, 0.5,
+            return TelegramGenerator.GenerateTelegram(eType, 1.5, -2.25, 370.5, 12.34, dWaterDepth, 0, 3, "31N", 0.3, -0.4, -0.5, 0, 90, 0.5,
                 eQuality, null, m_time.AddSeconds(nSecond - 5), settings ?? new TelegramSettings());
         }
 
