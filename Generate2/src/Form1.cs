@@ -372,14 +372,14 @@ namespace Generate2
             double dd = 0;
 
             int nN = 100;
-            double dMax = double.MaxValue;
-            double dMin = double.MinValue;
+            double dMin = double.MaxValue;
+            double dMax = double.MinValue;
             for (int i = 0; i < nN; i++)
             {
                 double dRV = Deviates.GaussianDeviate(0, 1);
 
-                if (dRV > dMin) dMin = dRV;
-                if (dRV < dMax) dMax = dRV;
+                if (dRV > dMax) dMax = dRV;
+                if (dRV < dMin) dMin = dRV;
 
                 d += dRV;
                 dd += dRV * dRV;
