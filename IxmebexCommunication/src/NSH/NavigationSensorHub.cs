@@ -914,12 +914,12 @@ namespace Ixmebex.NSH
                 m_lastReplyTime = nowPC;
 
                 // get the instrument and common times from the string and create a local and remote time class for them
-                double nsonTimeSeconds = Double.Parse(psontmsMatch.Groups["NSHTime"].ToString(), CultureInfo.InvariantCulture);
+                double nshTimeSeconds = Double.Parse(psontmsMatch.Groups["NSHTime"].ToString(), CultureInfo.InvariantCulture);
                 double utcTimeSeconds = Double.Parse(psontmsMatch.Groups["UTCTime"].ToString(), CultureInfo.InvariantCulture);
                 // Seconds become 100 ns ticks: 1.5 s gives 15,000,000 ticks. UTC seconds count
                 // from the Unix epoch, so the epoch's ticks are added to give a DateTime-based
                 // CommonTime.
-                InstrumentTime it = new InstrumentTime((Int64)(nsonTimeSeconds * TimeSpan.TicksPerSecond), UID.Value);
+                InstrumentTime it = new InstrumentTime((Int64)(nshTimeSeconds * TimeSpan.TicksPerSecond), UID.Value);
                 CommonTime ct = new CommonTime((Int64)(utcTimeSeconds * TimeSpan.TicksPerSecond) + m_PTPTimeZero);
 
                 // set the latest arrival time to this time
