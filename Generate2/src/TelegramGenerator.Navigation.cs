@@ -190,7 +190,7 @@ namespace Generate2
             }
             byte[] data = stream.ToArray();
             data[2] = (byte)data.Length;
-            return data.Concat(BitConverter.GetBytes((ushort)data.Sum(b => (int)b))).ToArray();
+            return data.Concat(BitConverter.GetBytes((ushort)data.Sum(b => b))).ToArray();
         }
     }
 }
