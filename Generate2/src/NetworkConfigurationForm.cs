@@ -83,9 +83,10 @@ namespace Generate2
             {
                 foreach (string item in m_AdaptorIP.Items)
                 {
-                    // Each item starts with its address and " - ", so only the saved address
+                    // Each item starts with its address and a space, and the OK handler reads the
+                    // address back from the text before the first space, so only the saved address
                     // itself matches. It can select an item even while the box is disabled.
-                    if (item.StartsWith(ipAdaptor + " - "))
+                    if (item.Split(new char[] { ' ' })[0] == ipAdaptor)
                     {
                         m_AdaptorIP.SelectedItem = item;
                         break;

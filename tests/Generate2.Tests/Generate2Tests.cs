@@ -416,6 +416,23 @@ namespace Generate2.Tests
         }
 
         [Fact]
+        public void AReopenedTCPServerDialogSelectsItsSavedAdapter()
+        {
+            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            object selected = null;
+            using (App app = new App(Temp("<Outputs><TelegramConfig Type=\"HEHDT\" PortType=\"TCP\" AdaptorIPAddress=\"127.0.0.1\" NetworkPort=\"" + port + "\" NetworkType=\"Server\" /></Outputs>")))
+            {
+                When(f => f.Modal, f => { selected = F<ComboBox>(f, "m_AdaptorIP").SelectedItem; f.Close(); });
+                ClickCell(app.Table, 0, 3);
+            }
+            // The "Listen on all" item comes first, so it is chosen when the saved adapter is not found.
+            Assert.Equal("127.0.0.1", ((string)selected).Split(' ')[0]);
+        }
+
+        [Fact]
         public void RemovingASerialRowReleasesItsPort()
         {
             using (new Socat(60, 61))
