@@ -418,10 +418,7 @@ namespace Generate2.Tests
         [Fact]
         public void AReopenedTCPServerDialogSelectsItsSavedAdapter()
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = Ixmebex.IPHelpers.GetFreePort(IPAddress.Loopback);
             object selected = null;
             using (App app = new App(Temp("<Outputs><TelegramConfig Type=\"HEHDT\" PortType=\"TCP\" AdaptorIPAddress=\"127.0.0.1\" NetworkPort=\"" + port + "\" NetworkType=\"Server\" /></Outputs>")))
             {
